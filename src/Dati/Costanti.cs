@@ -54,5 +54,23 @@ namespace Updater.Dati
             Ris.Add(".LDF");
             return Ris;
         }
+
+        /// <summary>
+        /// Codici dei tipi OLE DB, come li riporta la colonna DATA_TYPE degli schema rowset.
+        /// </summary>
+        public enum OleDbType
+        {
+            Integer = 3,
+            Single = 4,
+            Double = 5,
+            Currency = 6,
+            Date = 7,
+            BSTR = 8,
+            IDispatch = 9,
+            Error = 10,
+            Boolean = 11,
+            BigInt = 20,
+            WChar = 130
+        }
     }
 }

@@ -98,6 +98,18 @@ namespace Updater.Dati
             }
         }
 
+        public void Dispose()
+        {
+            if (_sqlConn != null)
+            {
+                _sqlConn.Dispose();
+            }
+            else
+            {
+                _oleDbConn.Dispose();
+            }
+        }
+
         public WTTransaction BeginTrans()
         {
             SqlTransaction sTrans;

@@ -13,12 +13,9 @@ using System.Data.OleDb;
 using System.Collections.Generic;
 using System.Data;
 
-using TaltaLio.WT.Connessione;
-using COSTANTI = WTLib.Utility.COSTANTI;
 using System.Data.SqlClient;
 using System.Windows.Forms;
 using System.IO;
-using TaltaLio.WT.Utility;
 
 namespace Updater.Dati
 {
