@@ -24,9 +24,9 @@ namespace Updater.Tests
 
                 var btnUpdate = Ui.Field<Button>(form, "btnUpdate");
                 Assert.False(btnUpdate.Enabled);
-                Ui.Call(form, "rdOK_Click", null, EventArgs.Empty);
+                Ui.Click(form, "rdOK_Click");
                 Assert.True(btnUpdate.Enabled);
-                Ui.Call(form, "rdCancel_Click", null, EventArgs.Empty);
+                Ui.Click(form, "rdCancel_Click");
                 Assert.False(btnUpdate.Enabled);
             }
         }
