@@ -5,4 +5,5 @@ cd "$(dirname "$0")/.."
 export MONO_IOMAP=all
 # Mono's registry store for the run, so that the tests leave the machine's own store alone.
 export MONO_REGISTRY_PATH="$(mktemp -d)"
+dotnet build stubs/SqlServer -v q -nologo
 xvfb-run -a -s "-screen 0 1024x768x24" dotnet test tests/Updater.Tests
