@@ -1,11 +1,12 @@
 // Stand-in for SQL Server: listens on 127.0.0.1, speaks TDS 7.x to SqlClient and keeps each
 // database in one SQLite file. It serves only what the updater sends; it is no general SQL Server.
 //
-//   dotnet SqlServer.dll --port 14330 --data DIR [--machine-name NAME]
+//   dotnet SqlServer.dll --port 14330 --data DIR [--machine-name NAME] [--parent-pid PID]
 //
 // --data holds master.mdf, the files of the databases made with CREATE DATABASE or RESTORE, and
 // databases.txt, the list of attached databases. --machine-name is what
-// SERVERPROPERTY('MachineName') answers (this machine's name when not given).
+// SERVERPROPERTY('MachineName') answers (this machine's name when not given). With --parent-pid
+// the stand-in stops when that process ends.
 using System.Net;
 using System.Net.Sockets;
 
@@ -25,6 +26,7 @@ static class Program
                 case "--port": port = int.Parse(args[i + 1]); break;
                 case "--data": data = args[i + 1]; break;
                 case "--machine-name": machine = args[i + 1]; break;
+                case "--parent-pid": WatchParent(int.Parse(args[i + 1])); break;
                 default: Console.Error.WriteLine("unknown option " + args[i]); return 2;
             }
         }
@@ -39,5 +41,11 @@ static class Program
             var session = new Session(server, client);
             new Thread(session.Run) { IsBackground = true }.Start();
         }
+    }
+
+    static void WatchParent(int pid)
+    {
+        var parent = System.Diagnostics.Process.GetProcessById(pid);
+        new Thread(() => { parent.WaitForExit(); Environment.Exit(0); }) { IsBackground = true }.Start();
     }
 }

@@ -48,7 +48,8 @@ partial class Session
     readonly Server _server;
     readonly TcpClient _client;
     readonly NetworkStream _net;
-    readonly MemoryStream _out = new MemoryStream();
+    MemoryStream _out = new MemoryStream();
+    readonly MemoryStream _scratch = new MemoryStream();
     long _transactionId;
 
     public int Spid;
@@ -61,6 +62,7 @@ partial class Session
     {
         _server = server;
         _client = client;
+        _client.NoDelay = true;
         _net = client.GetStream();
     }
 
@@ -92,7 +94,7 @@ partial class Session
         }
         catch (IOException) { }
         catch (ObjectDisposedException) { }
-        catch (Exception e) { Console.Error.WriteLine("session " + Spid + ": " + e); }
+        catch (Exception e) { Console.Error.WriteLine("session " + Spid + ": " + e);}
         finally
         {
             _server.Leave(this);
@@ -135,6 +137,9 @@ partial class Session
     {
         byte[] data = _out.ToArray();
         _out.SetLength(0);
+        // The whole message goes out in one write: SqlClient's managed reader fails when a packet
+        // arrives in pieces.
+        var message = new MemoryStream();
         int offset = 0;
         byte packetId = 1;
         do
@@ -146,10 +151,11 @@ partial class Session
             BinaryPrimitives.WriteUInt16BigEndian(header.AsSpan(2), (ushort)(chunk + 8));
             BinaryPrimitives.WriteUInt16BigEndian(header.AsSpan(4), (ushort)Spid);
             header[6] = packetId++;
-            _net.Write(header);
-            _net.Write(data, offset, chunk);
+            message.Write(header);
+            message.Write(data, offset, chunk);
             offset += chunk;
         } while (offset < data.Length);
+        _net.Write(message.GetBuffer(), 0, (int)message.Length);
         _net.Flush();
     }
 
@@ -383,7 +389,7 @@ partial class Session
             ushort flags = (ushort)((c.Nullable ? 0x0001 : 0) | 0x0008);
             if (BrowseMode && c.IsKey) flags |= 0x4000;
             U16(flags);
-            TypeInfo(c.Type);
+            TypeInfo(c.Type, !c.Nullable);
             BVarChar(c.Name);
         }
         if (!BrowseMode) return;
@@ -420,8 +426,20 @@ partial class Session
         _out.Write(info.ToArray());
     }
 
-    void TypeInfo(SqlType t)
+    /// <summary>The fixed-length type codes that SQL Server uses for NOT NULL columns.</summary>
+    static byte? Fixed(SqlType t) => t.Name switch
     {
+        "int" => 0x38, "bigint" => 0x7F, "smallint" => 0x34, "tinyint" => 0x30, "bit" => 0x32,
+        "datetime" or "smalldatetime" or "date" => 0x3D, "float" => 0x3E, "real" => 0x3B, _ => null,
+    };
+
+    void TypeInfo(SqlType t, bool notNull)
+    {
+        if (notNull && Fixed(t) is byte code)
+        {
+            U8(code);
+            return;
+        }
         switch (t.Name)
         {
             case "int": U8(0x26); U8(4); break;
@@ -455,7 +473,19 @@ partial class Session
     {
         U8(0xD1);
         for (int i = 0; i < columns.Count; i++)
-            Value(columns[i].Type, values[i]);
+        {
+            // A NOT NULL column of a fixed-length type has no length byte before its value.
+            if (!columns[i].Nullable && Fixed(columns[i].Type) != null && values[i] != null && values[i] is not DBNull)
+            {
+                var output = _out;
+                _scratch.SetLength(0);
+                _out = _scratch;
+                Value(columns[i].Type, values[i]);
+                _out = output;
+                _out.Write(_scratch.GetBuffer(), 1, (int)_scratch.Length - 1);
+            }
+            else Value(columns[i].Type, values[i]);
+        }
     }
 
     void Value(SqlType t, object v)

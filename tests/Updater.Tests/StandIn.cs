@@ -26,14 +26,13 @@ namespace Updater.Tests
             Port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
             DataDir = Ui.NewDir();
-            var info = new ProcessStartInfo("dotnet", "\"" + dll + "\" --port " + Port + " --data \"" + DataDir + "\"")
+            var info = new ProcessStartInfo("dotnet", "\"" + dll + "\" --port " + Port + " --data \"" + DataDir + "\" --parent-pid " + Process.GetCurrentProcess().Id)
             {
                 UseShellExecute = false,
                 RedirectStandardOutput = true,
             };
             _process = Process.Start(info);
             _process.StandardOutput.ReadLine();
-            AppDomain.CurrentDomain.ProcessExit += (s, e) => { try { _process.Kill(); } catch { } };
         }
 
         public static string Conn(string database)
