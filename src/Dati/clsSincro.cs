@@ -929,10 +929,10 @@ namespace Updater.Dati
                     if (oConnSlave.State != ConnectionState.Open)
                         oConnSlave.Open();
 
-                    // Shrinks the named database with TRUNCATEONLY once the queue is done, even
+                    // Shrinks the slave database (0, the current one) with TRUNCATEONLY once the queue is done, even
                     // when a statement failed. An error here propagates to the outer catch and
                     // turns the result false.
-                    WTCommand cmdLogDisp = new WTCommand(@"DBCC SHRINKDATABASE(ALNOTIA, TRUNCATEONLY)", oConnSlave);
+                    WTCommand cmdLogDisp = new WTCommand(@"DBCC SHRINKDATABASE(0, TRUNCATEONLY)", oConnSlave);
                     cmdLogDisp.ExecuteNonQuery();
 
                     #endregion
@@ -1910,7 +1910,7 @@ namespace Updater.Dati
 
                 // The state checks before each step reopen the connection if an earlier command
                 // left it closed.
-                cmdLogDisp = new WTCommand(@"DBCC SHRINKDATABASE(ALNOTIA, TRUNCATEONLY)", oConnSlave);
+                cmdLogDisp = new WTCommand(@"DBCC SHRINKDATABASE(0, TRUNCATEONLY)", oConnSlave);
                 cmdLogDisp.ExecuteNonQuery();
 
                 // riduzione BLOB e file log
