@@ -158,7 +158,7 @@ namespace Updater
 
             foreach (string dirName in Directory.GetDirectories(sPath))
             {
-                if (dirName + "\\" == sDesti)
+                if (Path.GetFullPath(dirName + "\\") == Path.GetFullPath(sDesti))
                     continue;
                 string newDir = dirName.Replace(sPath, sDesti);
                 DirCopy(dirName, newDir, bExclude);

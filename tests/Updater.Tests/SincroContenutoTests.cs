@@ -12,10 +12,10 @@ namespace Updater.Tests
 
         static string[] Run(clsSincro.DBUpdate mode, string[] colsToUpdate, out bool ok, out string msg)
         {
-            string master = StandIn.NewDatabase(Schema + "INSERT INTO VARIABILI VALUES (1, 'Temperatura', 'C', 1); INSERT INTO VARIABILI VALUES (2, 'Umidita', '%', 1);");
-            string slave = StandIn.NewDatabase(Schema + "INSERT INTO VARIABILI VALUES (1, 'Temp', 'F', 0); INSERT INTO VARIABILI VALUES (3, 'Locale', 'x', 1);");
-            ok = clsSincro.SincroContenuto(StandIn.Conn(master), StandIn.Conn(slave), "VARIABILI", clsSincro.DBTipo.MSSQL, mode, new[] { "ID" }, colsToUpdate, out msg);
-            return StandIn.Query(slave, "SELECT ID, NOME, UM, ATTIVA FROM VARIABILI ORDER BY ID").Rows.Cast<DataRow>()
+            string master = StandIn.Default.NewDatabase(Schema + "INSERT INTO VARIABILI VALUES (1, 'Temperatura', 'C', 1); INSERT INTO VARIABILI VALUES (2, 'Umidita', '%', 1);");
+            string slave = StandIn.Default.NewDatabase(Schema + "INSERT INTO VARIABILI VALUES (1, 'Temp', 'F', 0); INSERT INTO VARIABILI VALUES (3, 'Locale', 'x', 1);");
+            ok = clsSincro.SincroContenuto(StandIn.Default.Conn(master), StandIn.Default.Conn(slave), "VARIABILI", clsSincro.DBTipo.MSSQL, mode, new[] { "ID" }, colsToUpdate, out msg);
+            return StandIn.Default.Query(slave, "SELECT ID, NOME, UM, ATTIVA FROM VARIABILI ORDER BY ID").Rows.Cast<DataRow>()
                 .Select(r => r["ID"] + ":" + r["NOME"] + ":" + r["UM"] + ":" + r["ATTIVA"]).ToArray();
         }
 
@@ -51,13 +51,13 @@ namespace Updater.Tests
         {
             // The key given to the sync is not the table's key: NOME repeats, so the insert of a
             // second row with ID 1 breaks PK_VARIABILI and nothing is written.
-            string master = StandIn.NewDatabase(Schema + "INSERT INTO VARIABILI VALUES (1, 'A', 'C', 1); INSERT INTO VARIABILI VALUES (2, 'B', 'C', 1);");
-            string slave = StandIn.NewDatabase(Schema + "INSERT INTO VARIABILI VALUES (1, 'Z', 'C', 1);");
+            string master = StandIn.Default.NewDatabase(Schema + "INSERT INTO VARIABILI VALUES (1, 'A', 'C', 1); INSERT INTO VARIABILI VALUES (2, 'B', 'C', 1);");
+            string slave = StandIn.Default.NewDatabase(Schema + "INSERT INTO VARIABILI VALUES (1, 'Z', 'C', 1);");
             string msg;
-            bool ok = clsSincro.SincroContenuto(StandIn.Conn(master), StandIn.Conn(slave), "VARIABILI", clsSincro.DBTipo.MSSQL, clsSincro.DBUpdate.add, new[] { "NOME" }, new string[0], out msg);
+            bool ok = clsSincro.SincroContenuto(StandIn.Default.Conn(master), StandIn.Default.Conn(slave), "VARIABILI", clsSincro.DBTipo.MSSQL, clsSincro.DBUpdate.add, new[] { "NOME" }, new string[0], out msg);
             Assert.False(ok);
             Assert.NotEmpty(msg);
-            Assert.Equal(1, StandIn.Query(slave, "SELECT * FROM VARIABILI").Rows.Count);
+            Assert.Equal(1, StandIn.Default.Query(slave, "SELECT * FROM VARIABILI").Rows.Count);
         }
     }
 }

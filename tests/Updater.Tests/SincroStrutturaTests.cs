@@ -24,12 +24,12 @@ namespace Updater.Tests
 
         static bool Sync(string master, string slave, out string msg, out bool already)
         {
-            return clsSincro.SincroStruttura(StandIn.Conn(master), StandIn.Conn(slave), "DBREL", clsSincro.DBTipo.MSSQL, out msg, out already);
+            return clsSincro.SincroStruttura(StandIn.Default.Conn(master), StandIn.Default.Conn(slave), "DBREL", clsSincro.DBTipo.MSSQL, out msg, out already);
         }
 
         static string[] Columns(string db, string table)
         {
-            return StandIn.Query(db, "SELECT a.name, b.name AS tipo, a.length, a.isnullable, c.text AS def FROM sys.syscolumns AS a INNER JOIN sys.types AS b ON a.xtype = b.system_type_id" +
+            return StandIn.Default.Query(db, "SELECT a.name, b.name AS tipo, a.length, a.isnullable, c.text AS def FROM sys.syscolumns AS a INNER JOIN sys.types AS b ON a.xtype = b.system_type_id" +
                 " LEFT OUTER JOIN sys.syscomments AS c ON a.cdefault = c.id INNER JOIN sysobjects o ON o.id = a.id WHERE o.name = '" + table + "' AND b.name <> 'sysname' ORDER BY a.colid")
                 .Rows.Cast<DataRow>().Select(r => r[0] + " " + r[1] + "(" + r[2] + ")" + (r[3].ToString() == "1" ? " null" : "") + (r[4] is DBNull ? "" : " " + r[4])).ToArray();
         }
@@ -37,18 +37,18 @@ namespace Updater.Tests
         [Fact]
         public void BringsTheSlaveToTheMaster()
         {
-            string master = StandIn.NewDatabase(Master + "INSERT INTO DBREL VALUES ('2.5.0');");
-            string slave = StandIn.NewDatabase(Slave + "INSERT INTO DBREL VALUES ('2.4.9');");
+            string master = StandIn.Default.NewDatabase(Master + "INSERT INTO DBREL VALUES ('2.5.0');");
+            string slave = StandIn.Default.NewDatabase(Slave + "INSERT INTO DBREL VALUES ('2.4.9');");
             string msg; bool already;
             Assert.True(Sync(master, slave, out msg, out already), msg);
             Assert.False(already);
 
             Assert.Equal(new[] { "ID int(4)", "NOME varchar(50)", "NOTE varchar(200) null", "STATO int(4) ((1))", "NUOVA varchar(20) null" }, Columns(slave, "ANAGRAFICA"));
             Assert.Equal(new[] { "ID uniqueidentifier(16) (newid())", "CODICE varchar(10)" }, Columns(slave, "NUOVA_TAB"));
-            var indexes = StandIn.Query(slave, "SELECT i.name, i.is_primary_key, i.type_desc FROM sys.indexes i INNER JOIN sysobjects o ON o.id = i.object_id WHERE o.name = 'NUOVA_TAB' ORDER BY i.name")
+            var indexes = StandIn.Default.Query(slave, "SELECT i.name, i.is_primary_key, i.type_desc FROM sys.indexes i INNER JOIN sysobjects o ON o.id = i.object_id WHERE o.name = 'NUOVA_TAB' ORDER BY i.name")
                 .Rows.Cast<DataRow>().Select(r => r[0] + " " + r[1] + " " + r[2]).ToArray();
             Assert.Equal(new[] { "IX_NUOVA_TAB_CODICE False NONCLUSTERED", "PK_NUOVA_TAB True CLUSTERED" }, indexes);
-            var row = StandIn.Query(slave, "SELECT * FROM ANAGRAFICA").Rows[0];
+            var row = StandIn.Default.Query(slave, "SELECT * FROM ANAGRAFICA").Rows[0];
             Assert.Equal("nota", row["NOTE"]);
             Assert.Equal(0, row["STATO"]);
         }
@@ -56,14 +56,14 @@ namespace Updater.Tests
         [Fact]
         public void RefusesADowngradeAndSkipsTheSameRelease()
         {
-            string master = StandIn.NewDatabase(Master + "INSERT INTO DBREL VALUES ('2.5.0');");
+            string master = StandIn.Default.NewDatabase(Master + "INSERT INTO DBREL VALUES ('2.5.0');");
             string msg; bool already;
-            string newer = StandIn.NewDatabase(Slave + "INSERT INTO DBREL VALUES ('2.5.1');");
+            string newer = StandIn.Default.NewDatabase(Slave + "INSERT INTO DBREL VALUES ('2.5.1');");
             Assert.False(Sync(master, newer, out msg, out already));
             Assert.Equal("ERROR: try to DB downgrade!", msg);
             Assert.Contains("VECCHIA int(4) null", Columns(newer, "ANAGRAFICA"));
 
-            string same = StandIn.NewDatabase(Slave + "INSERT INTO DBREL VALUES ('2.5.0');");
+            string same = StandIn.Default.NewDatabase(Slave + "INSERT INTO DBREL VALUES ('2.5.0');");
             Assert.True(Sync(master, same, out msg, out already));
             Assert.True(already);
             Assert.Contains("VECCHIA int(4) null", Columns(same, "ANAGRAFICA"));
@@ -72,19 +72,19 @@ namespace Updater.Tests
         [Fact]
         public void LogDispositiviGetsNRAndItsKey()
         {
-            string db = StandIn.NewDatabase(
+            string db = StandIn.Default.NewDatabase(
                 "CREATE TABLE LOG_DISPOSITIVI (IDDISPOSITIVO uniqueidentifier NOT NULL, DATA datetime NOT NULL CONSTRAINT DF_LOG_DISPOSITIVI_DATA DEFAULT (getdate()), IDMODULO uniqueidentifier NOT NULL," +
                 " IDNODO uniqueidentifier NOT NULL, PORTA varchar(10) NOT NULL, INDIRIZZO_NR int NOT NULL, DESCRI varchar(500) NULL, STATO varchar(10) NULL, MAILSEND bit NULL," +
                 " CONSTRAINT PK_LOG_DISPOSITIVI_1 PRIMARY KEY CLUSTERED (IDDISPOSITIVO, DATA));" +
                 "INSERT INTO LOG_DISPOSITIVI (IDDISPOSITIVO, DATA, IDMODULO, IDNODO, PORTA, INDIRIZZO_NR, DESCRI) VALUES ('" + Guid.NewGuid() + "', '2020-05-01 10:00:00.000', '" + Guid.NewGuid() + "', '" + Guid.NewGuid() + "', 'COM1', 3, 'allarme');");
 
-            Assert.True(clsSincro.UpdateStrutturaLOG_Dispositivi(StandIn.Conn(db)));
+            Assert.True(clsSincro.UpdateStrutturaLOG_Dispositivi(StandIn.Default.Conn(db)));
 
-            var key = StandIn.Query(db, "SELECT i.name, c.name FROM sys.indexes i INNER JOIN sys.index_columns k ON k.object_id = i.object_id AND k.index_id = i.index_id" +
+            var key = StandIn.Default.Query(db, "SELECT i.name, c.name FROM sys.indexes i INNER JOIN sys.index_columns k ON k.object_id = i.object_id AND k.index_id = i.index_id" +
                 " INNER JOIN sys.columns c ON c.object_id = k.object_id AND c.column_id = k.column_id WHERE i.is_primary_key = 1 ORDER BY k.key_ordinal")
                 .Rows.Cast<DataRow>().Select(r => r[0] + "." + r[1]).ToArray();
             Assert.Equal(new[] { "PK_LOG_DISPOSITIVI_1.IDDISPOSITIVO", "PK_LOG_DISPOSITIVI_1.DATA", "PK_LOG_DISPOSITIVI_1.NR" }, key);
-            var row = StandIn.Query(db, "SELECT DESCRI, NR FROM LOG_DISPOSITIVI").Rows.Cast<DataRow>().Single();
+            var row = StandIn.Default.Query(db, "SELECT DESCRI, NR FROM LOG_DISPOSITIVI").Rows.Cast<DataRow>().Single();
             Assert.Equal("allarme", row["DESCRI"]);
             Assert.Equal(0, row["NR"]);
         }

@@ -8,16 +8,16 @@ using System.Net.Sockets;
 
 namespace Updater.Tests
 {
-    /// <summary>Starts the SQL Server stand-in (stubs/SqlServer) once for the test run, on a free local port.</summary>
-    static class StandIn
+    /// <summary>An instance of the SQL Server stand-in (stubs/SqlServer) on a free local port, stopped with the test run.</summary>
+    class StandIn
     {
-        static Process _process;
-        public static int Port;
-        public static string DataDir;
+        static StandIn _default;
+        public static StandIn Default { get { return _default ?? (_default = new StandIn(null)); } }
 
-        public static void Start()
+        public readonly int Port;
+
+        public StandIn(string machineName)
         {
-            if (_process != null) return;
             string root = AppDomain.CurrentDomain.BaseDirectory;
             while (!Directory.Exists(Path.Combine(root, "stubs"))) root = Path.GetDirectoryName(root.TrimEnd('/'));
             string dll = Path.Combine(root, "stubs", "SqlServer", "bin", "Debug", "net10.0", "SqlServer.dll");
@@ -25,32 +25,30 @@ namespace Updater.Tests
             probe.Start();
             Port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
-            DataDir = Ui.NewDir();
-            var info = new ProcessStartInfo("dotnet", "\"" + dll + "\" --port " + Port + " --data \"" + DataDir + "\" --parent-pid " + Process.GetCurrentProcess().Id)
+            var info = new ProcessStartInfo("dotnet", "\"" + dll + "\" --port " + Port + " --data \"" + Ui.NewDir() + "\" --parent-pid " + Process.GetCurrentProcess().Id
+                + (machineName == null ? "" : " --machine-name " + machineName))
             {
                 UseShellExecute = false,
                 RedirectStandardOutput = true,
             };
-            _process = Process.Start(info);
-            _process.StandardOutput.ReadLine();
+            Process.Start(info).StandardOutput.ReadLine();
         }
 
-        public static string Conn(string database)
+        public string Conn(string database)
         {
-            Start();
             return "Data Source=127.0.0.1," + Port + ";" + (database == null ? "" : "Initial Catalog=" + database + ";") + "User ID=sa;Password=x;Connect Timeout=5";
         }
 
-        /// <summary>Makes a new database with the given statements and returns its name.</summary>
-        public static string NewDatabase(string sql)
+        /// <summary>Makes a database with the given statements and returns its name.</summary>
+        public string NewDatabase(string sql, string name = null)
         {
-            string name = "T" + Guid.NewGuid().ToString("N").Substring(0, 12);
+            name = name ?? "T" + Guid.NewGuid().ToString("N").Substring(0, 12);
             Exec(null, "CREATE DATABASE " + name);
             if (sql != null) Exec(name, sql);
             return name;
         }
 
-        public static int Exec(string database, string sql)
+        public int Exec(string database, string sql)
         {
             using (var conn = new SqlConnection(Conn(database)))
             {
@@ -59,7 +57,7 @@ namespace Updater.Tests
             }
         }
 
-        public static DataTable Query(string database, string sql)
+        public DataTable Query(string database, string sql)
         {
             var dt = new DataTable();
             using (var conn = new SqlConnection(Conn(database)))

@@ -42,6 +42,23 @@ namespace Updater.Tests
             }
         }
 
+        /// <summary>Starts the update with the Update button and waits for it to end.</summary>
+        public static void Update(Form form)
+        {
+            Click(form, "btnUpdate_Click");
+            WaitWorker(form);
+        }
+
+        public static string Log(Form form)
+        {
+            return Field<TextBox>(form, "wt_txt").Text;
+        }
+
+        public static string Info(Form form)
+        {
+            return Field<System.Windows.Forms.Label>(form, "lblInfo").Text;
+        }
+
         /// <summary>Waits for the worker and its completion handler to finish.</summary>
         public static void WaitWorker(Form form)
         {
@@ -79,9 +96,12 @@ namespace Updater.Tests
             var form = new Main_Updater();
             form.Show();
             Click(form, "rdOK_Click");
-            var path = Field<TextBox>(form, "wt_MainPath");
-            path.Visible = true;
-            path.Text = installation;
+            if (installation != null)
+            {
+                var path = Field<TextBox>(form, "wt_MainPath");
+                path.Visible = true;
+                path.Text = installation;
+            }
             return form;
         }
     }
