@@ -338,10 +338,10 @@ namespace Updater
             {                
                 foreach (string strSubName in Registry.ClassesRoot.OpenSubKey("Installer").OpenSubKey("Assemblies").GetSubKeyNames())
                 {
-                    if (strSubName.Contains(sMainName))
+                    if (strSubName.ToUpper().Contains(sMainName.ToUpper()))
                     { 
                         sPath = strSubName.Replace("|", "\\");
-                        sPath = sPath.Replace(sMainName, string.Empty);
+                        sPath = sPath.Remove(sPath.ToUpper().IndexOf(sMainName.ToUpper()), sMainName.Length);
                         break;
                     }
                 }                
@@ -358,10 +358,10 @@ namespace Updater
                 {                
                     foreach (string strSubName in Registry.CurrentUser.OpenSubKey("Software").OpenSubKey("Microsoft").OpenSubKey("Installer").OpenSubKey("Assemblies").GetSubKeyNames())
                     {
-                        if (strSubName.Contains(sMainName))
+                        if (strSubName.ToUpper().Contains(sMainName.ToUpper()))
                         { 
                             sPath = strSubName.Replace("|", "\\");
-                            sPath = sPath.Replace(sMainName, string.Empty); 
+                            sPath = sPath.Remove(sPath.ToUpper().IndexOf(sMainName.ToUpper()), sMainName.Length); 
                             break;
                         }
                     }                
