@@ -113,6 +113,15 @@ partial class Session
             if (e[n].Is("NOT") && n + 1 < e.Count && e[n + 1].Is("NULL")) { c.Nullable = false; n++; }
             else if (e[n].Is("NULL")) c.Nullable = true;
             else if (e[n].Is("CONSTRAINT")) constraint = e[++n].Value;
+            else if (e[n].Is("PRIMARY"))
+            {
+                c.Nullable = false;
+                table.Columns.Add(c);
+                AddElement(catalog, table, new List<Token> { e[n], e[n + 1], new Token { Kind = Kind.Punct, Text = "(" }, e[0], new Token { Kind = Kind.Punct, Text = ")" } });
+                table.Indexes[table.Indexes.Count - 1].Name = constraint ?? table.Indexes[table.Indexes.Count - 1].Name;
+                table.Columns.Remove(c);
+                n++;
+            }
             else if (e[n].Is("DEFAULT"))
             {
                 int stop = n + 1;

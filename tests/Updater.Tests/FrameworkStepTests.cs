@@ -18,7 +18,7 @@ namespace Updater.Tests
                 key.SetValue("Release", 528040);
             installation = Ui.NewDir();
             Ui.TeleNetExe(installation, new Version(2022, 4, 0, 0));
-            Ui.Config(installation, "Data Source=127.0.0.1,1;Initial Catalog=TELENET;User ID=sa;Password=x;Connect Timeout=2", "EN", "S");
+            Ui.Config(installation, StandIn.Default.Conn("TELENET"), "EN", "S");
 
             var form = Ui.WindowFor(installation);
             Ui.Click(form, "btnUpdate_Click");

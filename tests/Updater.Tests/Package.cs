@@ -30,7 +30,7 @@ namespace Updater.Tests
                 "<cols><tbName>VARIABILI</tbName><colName>NOME</colName></cols><cols><tbName>VARIABILI</tbName><colName>UM</colName></cols>" +
                 "<ids><tbName>DBREL</tbName><colName>DBREL</colName></ids><ids><tbName>VARIABILI</tbName><colName>ID</colName></ids></cont>");
             string master = sql.NewDatabase(Schema +
-                "CREATE TABLE VARIABILI (ID int NOT NULL, NOME varchar(50) NULL, UM varchar(10) NULL, CONSTRAINT PK_VARIABILI PRIMARY KEY CLUSTERED (ID));" +
+                "CREATE TABLE VARIABILI (ID int NOT NULL PRIMARY KEY, NOME varchar(50) NULL, UM varchar(10) NULL);" +
                 "INSERT INTO DBREL VALUES ('2024.01.15'); INSERT INTO VARIABILI VALUES (1, 'Temperatura', 'C'); INSERT INTO VARIABILI VALUES (2, 'Umidita', '%');");
             sql.Exec(null, "BACKUP DATABASE " + master + " TO DISK = '" + Path.Combine(Dir, "DB", "TELENET_MASTER.mdf") + "'");
             File.WriteAllText(Path.Combine(Dir, "DB", "TELENET_MASTER.ldf"), "");
