@@ -929,9 +929,9 @@ namespace Updater.Dati
                     if (oConnSlave.State != ConnectionState.Open)
                         oConnSlave.Open();
 
-                    // Shrinks the slave database (0, the current one) with TRUNCATEONLY once the queue is done, even
-                    // when a statement failed. An error here propagates to the outer catch and
-                    // turns the result false.
+                    // Shrinks the slave database (0, the current one) with TRUNCATEONLY once the
+                    // queue is done, even when a statement failed. An error here propagates to the
+                    // outer catch and turns the result false.
                     WTCommand cmdLogDisp = new WTCommand(@"DBCC SHRINKDATABASE(0, TRUNCATEONLY)", oConnSlave);
                     cmdLogDisp.ExecuteNonQuery();
 
