@@ -54,7 +54,7 @@ namespace Updater.Tests
         }
 
         [Fact]
-        public void RefusesADowngradeAndSkipsTheSameRelease()
+        public void RefusesADowngradeOrAMissingReleaseAndSkipsTheSameRelease()
         {
             string master = StandIn.Default.NewDatabase(Master + "INSERT INTO DBREL VALUES ('2.5.0');");
             string msg; bool already;
@@ -67,6 +67,10 @@ namespace Updater.Tests
             Assert.True(Sync(master, same, out msg, out already));
             Assert.True(already);
             Assert.Contains("VECCHIA int(4) null", Columns(same, "ANAGRAFICA"));
+
+            string empty = StandIn.Default.NewDatabase(Slave);
+            Assert.False(Sync(master, empty, out msg, out already));
+            Assert.Equal("ERROR: dbrel indefined", msg);
         }
 
         [Fact]
