@@ -32,7 +32,7 @@ namespace Updater.Tests
             string master = sql.NewDatabase(Schema +
                 "CREATE TABLE VARIABILI (ID int NOT NULL PRIMARY KEY, NOME varchar(50) NULL, UM varchar(10) NULL);" +
                 "INSERT INTO DBREL VALUES ('2024.01.15'); INSERT INTO VARIABILI VALUES (1, 'Temperatura', 'C'); INSERT INTO VARIABILI VALUES (2, 'Umidita', '%');");
-            sql.Exec(null, "BACKUP DATABASE " + master + " TO DISK = '" + Path.Combine(Dir, "DB", "TELENET_MASTER.mdf") + "'");
+            sql.Exec(null, "BACKUP DATABASE " + master + " TO DISK = @p0", Path.Combine(Dir, "DB", "TELENET_MASTER.mdf"));
             File.WriteAllText(Path.Combine(Dir, "DB", "TELENET_MASTER.ldf"), "");
 
             Ui.TeleNetExe(Installation, installed);
@@ -43,8 +43,9 @@ namespace Updater.Tests
         /// <summary>The installation's TELENET database at release <paramref name="rel"/>.</summary>
         public void Telenet(string rel)
         {
-            Sql.NewDatabase(Schema + "CREATE TABLE VARIABILI (ID int NOT NULL, NOME varchar(50) NULL, CONSTRAINT PK_VARIABILI PRIMARY KEY CLUSTERED (ID));" +
-                "INSERT INTO DBREL VALUES ('" + rel + "'); INSERT INTO VARIABILI VALUES (1, 'Temp');", "TELENET");
+            Sql.Exec(null, "CREATE DATABASE TELENET");
+            Sql.Exec("TELENET", Schema + "CREATE TABLE VARIABILI (ID int NOT NULL, NOME varchar(50) NULL, CONSTRAINT PK_VARIABILI PRIMARY KEY CLUSTERED (ID));" +
+                "INSERT INTO DBREL VALUES (@p0); INSERT INTO VARIABILI VALUES (1, 'Temp');", rel);
         }
 
         /// <summary>The window, started from the package folder, past the licence choice.</summary>

@@ -30,7 +30,7 @@ namespace Updater.Tests
         static string[] Columns(string db, string table)
         {
             return StandIn.Default.Query(db, "SELECT a.name, b.name AS tipo, a.length, a.isnullable, c.text AS def FROM sys.syscolumns AS a INNER JOIN sys.types AS b ON a.xtype = b.system_type_id" +
-                " LEFT OUTER JOIN sys.syscomments AS c ON a.cdefault = c.id INNER JOIN sysobjects o ON o.id = a.id WHERE o.name = '" + table + "' AND b.name <> 'sysname' ORDER BY a.colid")
+                " LEFT OUTER JOIN sys.syscomments AS c ON a.cdefault = c.id INNER JOIN sysobjects o ON o.id = a.id WHERE o.name = @p0 AND b.name <> 'sysname' ORDER BY a.colid", table)
                 .Rows.Cast<DataRow>().Select(r => r[0] + " " + r[1] + "(" + r[2] + ")" + (r[3].ToString() == "1" ? " null" : "") + (r[4] is DBNull ? "" : " " + r[4])).ToArray();
         }
 
@@ -80,7 +80,8 @@ namespace Updater.Tests
                 "CREATE TABLE LOG_DISPOSITIVI (IDDISPOSITIVO uniqueidentifier NOT NULL, DATA datetime NOT NULL CONSTRAINT DF_LOG_DISPOSITIVI_DATA DEFAULT (getdate()), IDMODULO uniqueidentifier NOT NULL," +
                 " IDNODO uniqueidentifier NOT NULL, PORTA varchar(10) NOT NULL, INDIRIZZO_NR int NOT NULL, DESCRI varchar(500) NULL, STATO varchar(10) NULL, MAILSEND bit NULL," +
                 " CONSTRAINT PK_LOG_DISPOSITIVI_1 PRIMARY KEY CLUSTERED (IDDISPOSITIVO, DATA));" +
-                "INSERT INTO LOG_DISPOSITIVI (IDDISPOSITIVO, DATA, IDMODULO, IDNODO, PORTA, INDIRIZZO_NR, DESCRI) VALUES ('" + Guid.NewGuid() + "', '2020-05-01 10:00:00.000', '" + Guid.NewGuid() + "', '" + Guid.NewGuid() + "', 'COM1', 3, 'allarme');");
+                "INSERT INTO LOG_DISPOSITIVI (IDDISPOSITIVO, DATA, IDMODULO, IDNODO, PORTA, INDIRIZZO_NR, DESCRI) VALUES (@p0, '2020-05-01 10:00:00.000', @p1, @p2, 'COM1', 3, 'allarme');",
+                Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid());
 
             Assert.True(clsSincro.UpdateStrutturaLOG_Dispositivi(StandIn.Default.Conn(db)));
 

@@ -18,10 +18,11 @@ namespace Updater.Tests
                 "CREATE TABLE DISPOSITIVI_CORRENTI (IDDISPOSITIVO uniqueidentifier NOT NULL PRIMARY KEY, IDMODULO uniqueidentifier NOT NULL);" +
                 "CREATE TABLE DISPOSITIVI_CORRENTI_DETTAGLIO (ID uniqueidentifier NOT NULL PRIMARY KEY, IDDISPOSITIVO uniqueidentifier NOT NULL, IDVAR int NOT NULL, FORM_MIN varchar(100) NULL, FORM_MAX varchar(100) NULL);" +
                 "CREATE TABLE MODULI_DETTAGLIO (ID uniqueidentifier NOT NULL PRIMARY KEY, IDMODULO uniqueidentifier NOT NULL, IDVAR int NOT NULL);" +
-                "INSERT INTO DBREL VALUES ('" + rel + "');" +
-                "INSERT INTO DISPOSITIVI_CORRENTI VALUES ('" + Dispositivo + "', '" + Modulo + "');" +
-                "INSERT INTO MODULI_DETTAGLIO VALUES ('" + ModDett + "', '" + Modulo + "', 7);" +
-                "INSERT INTO DISPOSITIVI_CORRENTI_DETTAGLIO VALUES ('" + DispDett + "', '" + Dispositivo + "', 7, 'ID(" + ModDett + ")*2', 'ID(" + ModDett + ")+1');");
+                "INSERT INTO DBREL VALUES (@p0);" +
+                "INSERT INTO DISPOSITIVI_CORRENTI VALUES (@p1, @p2);" +
+                "INSERT INTO MODULI_DETTAGLIO VALUES (@p3, @p2, 7);" +
+                "INSERT INTO DISPOSITIVI_CORRENTI_DETTAGLIO VALUES (@p4, @p1, 7, @p5, @p6);",
+                rel, Dispositivo, Modulo, ModDett, DispDett, "ID(" + ModDett + ")*2", "ID(" + ModDett + ")+1");
         }
 
         [Fact]
@@ -64,9 +65,9 @@ namespace Updater.Tests
                 " Lunedì bit NULL, Martedì bit NULL, Mercoledì bit NULL, Giovedì bit NULL, Venerdì bit NULL, Sabato bit NULL, Domenica bit NULL, FasceOrarieEsclusione bit NULL, FasceGiornaliere bit NULL);" +
                 "CREATE TABLE MAIL_DESTINATARI_FASCEORARIE_ESCLUSE (IDDestiDisable uniqueidentifier NOT NULL PRIMARY KEY, IDDesti uniqueidentifier NOT NULL," +
                 " OraInizioEsclusione varchar(10) NULL, OraFineEsclusione varchar(10) NULL, GiornoSettimana varchar(10) NULL);" +
-                "INSERT INTO MAIL_DESTINATARI VALUES ('" + lunVen + "', '08:00', '12:00', 1, 0, 0, 0, 1, 0, 0, 0, 1);" +
-                "INSERT INTO MAIL_DESTINATARI VALUES ('" + soloFine + "', '', '07:00', 0, 0, 0, 0, 0, 0, 1, 0, 1);" +
-                "INSERT INTO MAIL_DESTINATARI VALUES ('" + senzaOre + "', NULL, NULL, 1, NULL, NULL, NULL, NULL, NULL, NULL, 0, 1);");
+                "INSERT INTO MAIL_DESTINATARI VALUES (@p0, '08:00', '12:00', 1, 0, 0, 0, 1, 0, 0, 0, 1);" +
+                "INSERT INTO MAIL_DESTINATARI VALUES (@p1, '', '07:00', 0, 0, 0, 0, 0, 0, 1, 0, 1);" +
+                "INSERT INTO MAIL_DESTINATARI VALUES (@p2, NULL, NULL, 1, NULL, NULL, NULL, NULL, NULL, NULL, 0, 1);", lunVen, soloFine, senzaOre);
 
             new clsSpecificUpdate().Update_20230901("2023.08.31", StandIn.Default.Conn(db));
 

@@ -39,29 +39,36 @@ namespace Updater.Tests
             return "Data Source=127.0.0.1," + Port + ";" + (database == null ? "" : "Initial Catalog=" + database + ";") + "User ID=sa;Password=x;Connect Timeout=5";
         }
 
-        /// <summary>Makes a database with the given statements and returns its name.</summary>
-        public string NewDatabase(string sql, string name = null)
+        /// <summary>Makes a database with the given statements (values as @p0, @p1 ...) and returns its name.</summary>
+        public string NewDatabase(string sql, params object[] values)
         {
-            name = name ?? "T" + Guid.NewGuid().ToString("N").Substring(0, 12);
+            string name = "T" + Guid.NewGuid().ToString("N").Substring(0, 12);
             Exec(null, "CREATE DATABASE " + name);
-            if (sql != null) Exec(name, sql);
+            Exec(name, sql, values);
             return name;
         }
 
-        public int Exec(string database, string sql)
+        static SqlCommand Command(SqlConnection conn, string sql, object[] values)
+        {
+            var cmd = new SqlCommand(sql, conn);
+            for (int i = 0; i < values.Length; i++) cmd.Parameters.AddWithValue("@p" + i, values[i]);
+            return cmd;
+        }
+
+        public int Exec(string database, string sql, params object[] values)
         {
             using (var conn = new SqlConnection(Conn(database)))
             {
                 conn.Open();
-                return new SqlCommand(sql, conn).ExecuteNonQuery();
+                return Command(conn, sql, values).ExecuteNonQuery();
             }
         }
 
-        public DataTable Query(string database, string sql)
+        public DataTable Query(string database, string sql, params object[] values)
         {
             var dt = new DataTable();
             using (var conn = new SqlConnection(Conn(database)))
-                new SqlDataAdapter(sql, conn).Fill(dt);
+                new SqlDataAdapter(Command(conn, sql, values)).Fill(dt);
             return dt;
         }
     }
