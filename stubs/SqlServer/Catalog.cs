@@ -123,11 +123,9 @@ class Catalog
             ["sysobjects"] = "id int, name nvarchar(128), xtype char(2), type char(2)",
             ["sys_objects"] = "object_id int, name nvarchar(128), type char(2)",
             ["sys_syscolumns"] = "id int, colid smallint, name nvarchar(128), xtype tinyint, length smallint, isnullable int, cdefault int, collation nvarchar(128)",
-            ["syscolumns"] = "id int, colid smallint, name nvarchar(128), xtype tinyint, length smallint, isnullable int, cdefault int, collation nvarchar(128)",
             ["sys_columns"] = "object_id int, column_id int, name nvarchar(128)",
             ["sys_types"] = "name nvarchar(128), system_type_id tinyint, user_type_id int",
             ["sys_syscomments"] = "id int, text nvarchar(4000)",
-            ["syscomments"] = "id int, text nvarchar(4000)",
             ["sys_indexes"] = "object_id int, name nvarchar(128), index_id int, type tinyint, type_desc nvarchar(60), is_unique bit, ignore_dup_key bit, is_primary_key bit, is_unique_constraint bit, is_disabled bit",
             ["sys_sysindexkeys"] = "id int, indid smallint, colid smallint, keyno smallint",
             ["sys_index_columns"] = "object_id int, index_id int, index_column_id int, column_id int, key_ordinal tinyint, is_descending_key bit",
@@ -151,12 +149,10 @@ class Catalog
                 var args = new[] { ("@id", (object)t.Id), ("@colid", i + 1), ("@name", c.Name), ("@xtype", TypeIds.GetValueOrDefault(c.Type, 231)), ("@length", Bytes(c)),
                     ("@isnullable", c.Nullable ? 1 : 0), ("@cdefault", c.DefaultId), ("@collation", c.SqlType.IsString ? "Latin1_General_CI_AS" : null) };
                 Exec(conn, "INSERT INTO sys_syscolumns VALUES (@id, @colid, @name, @xtype, @length, @isnullable, @cdefault, @collation)", args);
-                Exec(conn, "INSERT INTO syscolumns VALUES (@id, @colid, @name, @xtype, @length, @isnullable, @cdefault, @collation)", args);
                 Exec(conn, "INSERT INTO sys_columns VALUES (@id, @colid, @name)", ("@id", t.Id), ("@colid", i + 1), ("@name", c.Name));
                 if (c.DefaultId != 0)
                 {
                     Exec(conn, "INSERT INTO sys_syscomments VALUES (@id, @text)", ("@id", c.DefaultId), ("@text", c.Default));
-                    Exec(conn, "INSERT INTO syscomments VALUES (@id, @text)", ("@id", c.DefaultId), ("@text", c.Default));
                     Exec(conn, "INSERT INTO sys_default_constraints VALUES (@id, @name, @table, @colid, @text)",
                         ("@id", c.DefaultId), ("@name", c.DefaultName), ("@table", t.Id), ("@colid", i + 1), ("@text", c.Default));
                 }

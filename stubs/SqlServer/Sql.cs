@@ -378,7 +378,7 @@ partial class Session
                 catalog = true;
                 continue;
             }
-            if (k.Kind == Kind.Word && (k.Is("sysobjects") || k.Is("syscolumns") || k.Is("syscomments") || k.Is("sysprocesses") || k.Is("sysdatabases"))) catalog = true;
+            if (k.Kind == Kind.Word && (k.Is("sysobjects") || k.Is("sysprocesses") || k.Is("sysdatabases"))) catalog = true;
             if (k.Kind == Kind.String) { s.Append("'" + k.Value.Replace("'", "''") + "' "); continue; }
             if (k.Kind == Kind.Var && k.Text.StartsWith("@@"))
             {

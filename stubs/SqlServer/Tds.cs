@@ -578,16 +578,7 @@ partial class Session
             byte type = U8();
             switch (type)
             {
-                case 0x1F: return null;
-                case 0x30: return (long)U8();
-                case 0x32: return (long)U8();
-                case 0x34: return (long)BitConverter.ToInt16(Bytes(2));
-                case 0x38: return (long)I32();
-                case 0x7F: return BitConverter.ToInt64(Bytes(8));
-                case 0x3B: return (double)BitConverter.ToSingle(Bytes(4));
-                case 0x3E: return BitConverter.ToDouble(Bytes(8));
-                case 0x3D: return Values.Text(FromDateTime(Bytes(8)));
-                case 0x26: case 0x68: case 0x6D: case 0x6F: case 0x24: case 0x6E:
+                case 0x26: case 0x68: case 0x6D: case 0x6F: case 0x24:
                 {
                     U8();
                     int len = U8();
@@ -598,7 +589,6 @@ partial class Session
                         case 0x24: return Values.Text(new Guid(b));
                         case 0x6D: return len == 4 ? BitConverter.ToSingle(b) : BitConverter.ToDouble(b);
                         case 0x6F: return Values.Text(len == 4 ? new DateTime(1900, 1, 1).AddDays(BitConverter.ToUInt16(b)).AddMinutes(BitConverter.ToUInt16(b, 2)) : FromDateTime(b));
-                        case 0x6E: return (double)(len == 4 ? BitConverter.ToInt32(b) : ((long)BitConverter.ToInt32(b) << 32 | BitConverter.ToUInt32(b, 4))) / 10000.0;
                         default: return len switch { 1 => (long)b[0], 2 => (long)BitConverter.ToInt16(b), 4 => (long)BitConverter.ToInt32(b), _ => BitConverter.ToInt64(b) };
                     }
                 }
@@ -611,24 +601,6 @@ partial class Session
                     var mag = new System.Numerics.BigInteger(Bytes(len - 1), isUnsigned: true);
                     double d = (double)mag / Math.Pow(10, scale);
                     return sign == 0 ? -d : d;
-                }
-                case 0x28:
-                {
-                    int len = U8();
-                    if (len == 0) return null;
-                    var b = Bytes(3);
-                    return Values.Text(new DateTime(1, 1, 1).AddDays(b[0] | b[1] << 8 | b[2] << 16));
-                }
-                case 0x2A:
-                {
-                    byte scale = U8();
-                    int len = U8();
-                    if (len == 0) return null;
-                    var b = Bytes(len);
-                    long time = 0;
-                    for (int i = len - 4; i >= 0; i--) time = time << 8 | b[i];
-                    int days = b[len - 3] | b[len - 2] << 8 | b[len - 1] << 16;
-                    return Values.Text(new DateTime(1, 1, 1).AddDays(days).AddTicks(time * (long)Math.Pow(10, 7 - scale)));
                 }
                 case 0xA5: case 0xA7: case 0xAD: case 0xAF: case 0xE7: case 0xEF:
                 {
@@ -645,15 +617,6 @@ partial class Session
                     if (b == null) return null;
                     if (!chars) return b;
                     return type is 0xE7 or 0xEF ? Encoding.Unicode.GetString(b) : Encoding.Latin1.GetString(b);
-                }
-                case 0x22: case 0x23: case 0x63:
-                {
-                    I32();
-                    if (type != 0x22) Bytes(5);
-                    int len = I32();
-                    if (len < 0) return null;
-                    var b = Bytes(len);
-                    return type == 0x22 ? b : type == 0x63 ? Encoding.Unicode.GetString(b) : Encoding.Latin1.GetString(b);
                 }
                 default:
                     throw new InvalidDataException("parameter type 0x" + type.ToString("X2"));

@@ -46,7 +46,5 @@ static class Functions
     {
         conn.CreateFunction("getdate", () => Values.Text(DateTime.Now), isDeterministic: false);
         conn.CreateFunction("newid", () => Values.Text(Guid.NewGuid()), isDeterministic: false);
-        conn.CreateFunction("isnull", (object a, object b) => a ?? b);
-        conn.CreateFunction("len", (string s) => s?.TrimEnd().Length);
     }
 }
