@@ -16,11 +16,9 @@ namespace Updater.Tests
         {
             using (var key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Microsoft\NET Framework Setup\NDP\v4\Full"))
                 key.SetValue("Release", 528040);
-            installation = Ui.NewDir();
-            Ui.TeleNetExe(installation, new Version(2022, 4, 0, 0));
-            Ui.Config(installation, StandIn.Default.Conn("TELENET"), "EN", "S");
-
-            var form = Ui.WindowFor(installation);
+            var p = new Package(StandIn.Default, new Version(2022, 4, 0, 0), new Version(2024, 1, 0, 0), sdCardOnly: "S");
+            installation = p.Installation;
+            var form = p.Window();
             Ui.Click(form, "btnUpdate_Click");
             Ui.WaitWorker(form);
             Assert.True(2 == Ui.Field<int>(form, "_iUpdateStep"), Ui.Field<TextBox>(form, "wt_txt").Text);
@@ -40,6 +38,7 @@ namespace Updater.Tests
                 Assert.Equal(3, Ui.Field<int>(form, "_iUpdateStep"));
                 Ui.WaitWorker(form);
                 Assert.True(File.Exists(Path.Combine(installation, "SYS_BACKUP", "TeleNet.exe")));
+                Assert.Equal(_msg.GetMessage(_msg.MSG_END_OK), Ui.Info(form));
             }
         }
 
@@ -56,7 +55,7 @@ namespace Updater.Tests
                 Ui.Click(form, "btnYes_Click");
                 Assert.Equal(3, Ui.Field<int>(form, "_iUpdateStep"));
                 Ui.WaitWorker(form);
-                Assert.True(Directory.Exists(Path.Combine(installation, "SYS_BACKUP")));
+                Assert.Equal(_msg.GetMessage(_msg.MSG_END_OK), Ui.Info(form));
             }
             using (var form = AtDataloggerQuestion(out installation))
             {
