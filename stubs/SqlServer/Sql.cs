@@ -34,7 +34,7 @@ static class Sql
     static readonly HashSet<string> Starters = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
     {
         "SELECT", "INSERT", "UPDATE", "DELETE", "CREATE", "ALTER", "DROP", "SET", "BEGIN", "COMMIT", "ROLLBACK", "IF", "EXEC",
-        "EXECUTE", "KILL", "DBCC", "BACKUP", "RESTORE", "RAISERROR", "USE", "PRINT", "END", "ELSE",
+        "EXECUTE", "KILL", "DBCC", "BACKUP", "RESTORE", "RAISERROR", "USE", "PRINT", "END",
     };
 
     public static List<Token> Tokens(string sql)

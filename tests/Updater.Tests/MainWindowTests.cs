@@ -1,8 +1,6 @@
 using System;
 using System.IO;
-using System.Reflection;
 using System.Windows.Forms;
-using Updater;
 using Updater.Utilities;
 using Xunit;
 
