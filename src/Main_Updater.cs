@@ -105,7 +105,7 @@ namespace Updater
                     if(pProcessList[i].ProcessName.Contains(sName))
                     {
                         pProcessList[i].Kill();
-                        break;
+                        pProcessList[i].WaitForExit();
                     }
                 }
             }
@@ -202,8 +202,9 @@ namespace Updater
                         {
                             DirectoryInfo dir1 = new DirectoryInfo(sCartellaBackup);
 
+                            // accesso al solo servizio SQL Server che scrive e rilegge il backup, non a tutti gli utenti
                             FileSystemAccessRule accessRule = new FileSystemAccessRule(new
-                                SecurityIdentifier(WellKnownSidType.WorldSid, null), FileSystemRights.FullControl,
+                                SecurityIdentifier(WellKnownSidType.ServiceSid, null), FileSystemRights.FullControl,
                                 InheritanceFlags.ContainerInherit | InheritanceFlags.ObjectInherit,
                                 PropagationFlags.None, AccessControlType.Allow);
 
@@ -518,7 +519,7 @@ namespace Updater
                         //copio la nuova versione dell'exe
                         DirCopy(sAppPath, sPath, true);
                         
-                        if(iOldVer > 2022 || (iOldVer == 2022 && iNewSub >= 4))
+                        if(iOldVer > 2022 || (iOldVer == 2022 && iOldSub >= 4))
                         {
                             string SYS_BACKUP_Temp = sAppPath + @"\SYS_BACKUP\";
                             string SYS_BACKUP_Main = sPath + @"\SYS_BACKUP\";
@@ -748,8 +749,9 @@ namespace Updater
                         try
                         {
                             DirectoryInfo dir1 = new DirectoryInfo(_sPathMainApplication);
+                            // full control ai soli servizi (SQL Server usa DBUpdate e il backup), non a tutti gli utenti
                             FileSystemAccessRule accessRule = new FileSystemAccessRule(new
-                                SecurityIdentifier(WellKnownSidType.WorldSid, null), FileSystemRights.FullControl,
+                                SecurityIdentifier(WellKnownSidType.ServiceSid, null), FileSystemRights.FullControl,
                                 InheritanceFlags.ContainerInherit | InheritanceFlags.ObjectInherit,
                                 PropagationFlags.None, AccessControlType.Allow);
 
@@ -821,6 +823,8 @@ namespace Updater
                             SincroClient(_sPathMainApplication, out sMsg1, out bUP);
                             if ( !string.IsNullOrEmpty(sMsg1) )
                                     Scrivi(_cls.GetMessage(_cls.MSG_ERR) + sMsg1, true);
+                            // errore dell'aggiornamento dell'exe, conservato fino all'esito finale
+                            string sMsgClient = bUP ? string.Empty : sMsg1;
 
                             #region    Aggiornamento Database localizzato
                             string sSDCardDbFolder = _sPathMainApplication + "\\SDDb\\";
@@ -914,7 +918,14 @@ namespace Updater
                                                 }
                                             }
                                         }
-                                        catch { }
+                                        catch (Exception ex)
+                                        {
+                                            Scrivi(_cls.GetMessage(_cls.MSG_ERR) + ex.Message, true);
+                                            Scrivi(_cls.GetMessage(_cls.MSG_ABORT), true);
+                                            ChangeIcon(5);
+                                            Restore();
+                                            return;
+                                        }
                                         finally
                                         {
                                             OLECon.Close();
@@ -1033,6 +1044,8 @@ namespace Updater
                             }
                             #endregion
                             
+                            if (sMsgClient != string.Empty)
+                                sMsg1 = sMsgClient;
                             if (sMsg1 != string.Empty)
                             {
                                 if (bUP )
@@ -1550,7 +1563,7 @@ namespace Updater
                     DirectoryInfo dir1 = new DirectoryInfo(sCartellaDati);                    
 
                     FileSystemAccessRule accessRule = new FileSystemAccessRule(new
-                        SecurityIdentifier(WellKnownSidType.WorldSid, null), FileSystemRights.FullControl,
+                        SecurityIdentifier(WellKnownSidType.ServiceSid, null), FileSystemRights.FullControl,
                         InheritanceFlags.ContainerInherit | InheritanceFlags.ObjectInherit,
                         PropagationFlags.None, AccessControlType.Allow);
 
@@ -1677,6 +1690,7 @@ namespace Updater
                         catch (Exception ex)
                         {
                             Scrivi("DB Restore Error 4: " + ex.Message, true);
+                            oleConSql.Close();
                             return false;
                         }
 
@@ -1697,7 +1711,7 @@ namespace Updater
 
                     DirectoryInfo dir2 = new DirectoryInfo(sCartellaDati);
                     FileSystemAccessRule accessRule2 = new FileSystemAccessRule(new
-                        SecurityIdentifier(WellKnownSidType.WorldSid, null), FileSystemRights.FullControl,
+                        SecurityIdentifier(WellKnownSidType.ServiceSid, null), FileSystemRights.FullControl,
                         InheritanceFlags.ContainerInherit | InheritanceFlags.ObjectInherit,
                         PropagationFlags.None, AccessControlType.Allow);
 
@@ -1823,6 +1837,7 @@ namespace Updater
                 daServer = new SqlDataAdapter("SELECT SERVERPROPERTY('MachineName');", oleConSql);
                 dtServer = new DataTable();
                 daServer.Fill(dtServer);
+                oleConSql.Close();
 
                 bOk = System.Environment.MachineName.ToUpper() != dtServer.Rows[0][0].ToString().ToUpper();
             }

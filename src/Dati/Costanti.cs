@@ -60,6 +60,7 @@ namespace Updater.Dati
         /// </summary>
         public enum OleDbType
         {
+            SmallInt = 2,
             Integer = 3,
             Single = 4,
             Double = 5,
@@ -69,8 +70,12 @@ namespace Updater.Dati
             IDispatch = 9,
             Error = 10,
             Boolean = 11,
+            Decimal = 14,
+            UnsignedTinyInt = 17,
             BigInt = 20,
-            WChar = 130
+            Guid = 72,
+            WChar = 130,
+            Numeric = 131
         }
     }
 }

@@ -124,7 +124,7 @@ namespace Updater.Dati
                 catch (Exception e)
                 {
                     String s = e.Message;
-                    return null;
+                    throw;
                 }
             }
             else
@@ -326,6 +326,7 @@ namespace Updater.Dati
             catch (Exception e)
             {
                 string s = e.Message;
+                throw;
             }
         }
 
@@ -426,8 +427,10 @@ namespace Updater.Dati
                         xtype = OleDbType.Decimal;
                         break;
                     case SqlDbType.Float:
+                        xtype = OleDbType.Double;
                         break;
                     case SqlDbType.Image:
+                        xtype = OleDbType.Binary;
                         break;
                     case SqlDbType.Int:
                         xtype = OleDbType.Integer;
@@ -636,6 +639,15 @@ namespace Updater.Dati
                     case SqlDbType.DateTime:
                         xOleDbType = OleDbType.Date;
                         break;
+                    case SqlDbType.Decimal:
+                        xOleDbType = OleDbType.Decimal;
+                        break;
+                    case SqlDbType.Float:
+                        xOleDbType = OleDbType.Double;
+                        break;
+                    case SqlDbType.Bit:
+                        xOleDbType = OleDbType.Boolean;
+                        break;
                     case SqlDbType.Int:
                         xOleDbType = OleDbType.Integer;
                         break;
@@ -668,6 +680,15 @@ namespace Updater.Dati
                         break;
                     case SqlDbType.DateTime:
                         xOleDbType = OleDbType.Date;
+                        break;
+                    case SqlDbType.Decimal:
+                        xOleDbType = OleDbType.Decimal;
+                        break;
+                    case SqlDbType.Float:
+                        xOleDbType = OleDbType.Double;
+                        break;
+                    case SqlDbType.Bit:
+                        xOleDbType = OleDbType.Boolean;
                         break;
                     case SqlDbType.Int:
                         xOleDbType = OleDbType.Integer;
@@ -705,6 +726,15 @@ namespace Updater.Dati
                         break;
                     case SqlDbType.DateTime:
                         xOleDbType = OleDbType.Date;
+                        break;
+                    case SqlDbType.Decimal:
+                        xOleDbType = OleDbType.Decimal;
+                        break;
+                    case SqlDbType.Float:
+                        xOleDbType = OleDbType.Double;
+                        break;
+                    case SqlDbType.Bit:
+                        xOleDbType = OleDbType.Boolean;
                         break;
                     case SqlDbType.Int:
                         xOleDbType = OleDbType.Integer;

@@ -95,9 +95,9 @@ namespace Updater.Dati
         /// <summary>
         /// Maps an OLE DB type code, taken from the Access schema rowset's DATA_TYPE column, to the
         /// type keyword written into Access DDL. Any code not assigned below, including the
-        /// Currency, BSTR, IDispatch and Error cases, which break without assigning, returns the
-        /// marker text ERRO_DATATYPE. That marker is then written verbatim into the generated
-        /// ALTER, ADD or CREATE statement.
+        /// BSTR, IDispatch and Error cases, which break without assigning, returns the marker text
+        /// ERRO_DATATYPE. That marker is then written verbatim into the generated ALTER, ADD or
+        /// CREATE statement.
         /// </summary>
         private static string GetCorrectlyType(int iType)
         {
@@ -132,6 +132,24 @@ namespace Updater.Dati
                     break;
 
                 case COSTANTI.OleDbType.Currency:
+                    _retStr = "CURRENCY";
+                    break;
+
+                case COSTANTI.OleDbType.SmallInt:
+                    _retStr = "SMALLINT";
+                    break;
+
+                case COSTANTI.OleDbType.UnsignedTinyInt:
+                    _retStr = "BYTE";
+                    break;
+
+                case COSTANTI.OleDbType.Decimal:
+                case COSTANTI.OleDbType.Numeric:
+                    _retStr = "DECIMAL";
+                    break;
+
+                case COSTANTI.OleDbType.Guid:
+                    _retStr = "GUID";
                     break;
 
                 case COSTANTI.OleDbType.BSTR:
@@ -409,10 +427,10 @@ namespace Updater.Dati
 
                             WTDataAdapter odaMasterCols = new WTDataAdapter(cmdSQLM, oConnMaster);
                             odaMasterCols.Fill(MasterCols);
-                            // Columns are keyed by name plus type name, so a slave column counts
-                            // as the same only when both match. A column whose type name differs
-                            // between the sides is not found by Find and takes the add path below.
-                            // The removal loop then queues the slave's old column for dropping.
+                            // Columns are keyed by name plus type name, because a column can
+                            // appear once under its own type name and again under sysname. The
+                            // two sides are matched by name alone, skipping the sysname rows, so
+                            // a column whose type name differs takes the alter path below.
                             DataColumn[] keys = new DataColumn[2];
                             keys[0] = MasterCols.Columns["name"];
                             keys[1] = MasterCols.Columns["tipo"];
@@ -433,7 +451,7 @@ namespace Updater.Dati
 	                                " sys.index_columns ON sys.sysindexkeys.id = sys.index_columns.object_id AND sys.sysindexkeys.indid = sys.index_columns.index_id AND " +
 	                                " sys.sysindexkeys.colid = sys.index_columns.column_id INNER JOIN " +
 	                                " sys.syscolumns ON sys.sysindexkeys.id = sys.syscolumns.id AND sys.sysindexkeys.colid = sys.syscolumns.colid " +
-                                    " WHERE     (sys.indexes.object_id = " + TABLENAMELIST[kTable]._DBMasterTableID.ToString() + ") ORDER BY sys.indexes.is_primary_key DESC, colName, sys.sysindexkeys.colid ";
+                                    " WHERE     (sys.indexes.object_id = " + TABLENAMELIST[kTable]._DBMasterTableID.ToString() + ") ORDER BY sys.indexes.is_primary_key DESC, sys.indexes.name, sys.sysindexkeys.keyno ";
                             else
                                 cmdSQLM = "SELECT i.name, CASE i.indid WHEN 1 THEN 'CLUSTERED' ELSE 'NONCLUSTERED' END AS type_desc, " +
                                         " CASE i.status & 2 WHEN 2 THEN -1 ELSE 0 END AS is_unique, c.name AS colName, c.colid, " +
@@ -445,7 +463,7 @@ namespace Updater.Dati
                                         " syscolumns c ON c.id = t .id AND c.colid = k.colid " +
                                     " WHERE ((t.id = " + TABLENAMELIST[kTable]._DBMasterTableID.ToString() + ") AND (i.indid BETWEEN 1 AND 254) AND (i.status & 2048 = 2048)) OR  " +
                                         " ((t.id = " + TABLENAMELIST[kTable]._DBMasterTableID.ToString() + ") AND (i.indid BETWEEN 1 AND 254) AND (i.name LIKE N'IX_%')) " +
-                                    " ORDER BY c.name, k.keyno";
+                                    " ORDER BY i.name, k.keyno";
 
                             WTDataAdapter odaMasterIndx = new WTDataAdapter(cmdSQLM, oConnMaster);
                             odaMasterIndx.Fill(MasterIndx);
@@ -469,10 +487,6 @@ namespace Updater.Dati
                                 keys[1] = SlaveCols.Columns["tipo"];
                                 SlaveCols.PrimaryKey = keys;
 
-                                // Reused as the two-part search key, name and type name, for both
-                                // column lookups below.
-                                object[] keyCols = new object[2];
-
                                 if (iVersioneSQL >= 9)
                                     cmdSQLM = @"SELECT sys.indexes.name, sys.indexes.type_desc, sys.indexes.is_unique, sys.indexes.ignore_dup_key, sys.indexes.is_primary_key, " +
                                         " sys.indexes.is_unique_constraint, sys.indexes.is_disabled, sys.sysindexkeys.colid, sys.sysindexkeys.keyno, " +
@@ -482,7 +496,7 @@ namespace Updater.Dati
                                         " sys.index_columns ON sys.sysindexkeys.id = sys.index_columns.object_id AND sys.sysindexkeys.indid = sys.index_columns.index_id AND " +
                                         " sys.sysindexkeys.colid = sys.index_columns.column_id INNER JOIN " +
                                         " sys.syscolumns ON sys.sysindexkeys.id = sys.syscolumns.id AND sys.sysindexkeys.colid = sys.syscolumns.colid " +
-                                        " WHERE     (sys.indexes.object_id = " + TABLENAMELIST[kTable]._DBSlaveTableID.ToString() + ") ORDER BY sys.indexes.is_primary_key DESC, colName, sys.sysindexkeys.colid ";
+                                        " WHERE     (sys.indexes.object_id = " + TABLENAMELIST[kTable]._DBSlaveTableID.ToString() + ") ORDER BY sys.indexes.is_primary_key DESC, sys.indexes.name, sys.sysindexkeys.keyno ";
                                 else
                                     cmdSQLM = "SELECT i.name, CASE i.indid WHEN 1 THEN 'CLUSTERED' ELSE 'NONCLUSTERED' END AS type_desc, " +
                                         " CASE i.status & 2 WHEN 2 THEN -1 ELSE 0 END AS is_unique, c.name AS colName, c.colid, " +
@@ -494,7 +508,7 @@ namespace Updater.Dati
                                         " syscolumns c ON c.id = t .id AND c.colid = k.colid " +
                                     " WHERE ((t.id = " + TABLENAMELIST[kTable]._DBSlaveTableID.ToString() + ") AND (i.indid BETWEEN 1 AND 254) AND (i.status & 2048 = 2048)) OR  " +
                                         " ((t.id = " + TABLENAMELIST[kTable]._DBSlaveTableID.ToString() + ") AND (i.indid BETWEEN 1 AND 254) AND (i.name LIKE N'IX_%')) " +
-                                    " ORDER BY c.name, k.keyno";
+                                    " ORDER BY i.name, k.keyno";
 
                                 WTDataAdapter odaSlaveIndx = new WTDataAdapter(cmdSQLM, oConnSlave);
 
@@ -532,14 +546,16 @@ namespace Updater.Dati
 		                                "sys.objects AS O ON O.object_id = DC.parent_object_id LEFT JOIN " +
 	                                    "sys.columns c ON o.object_id = c.object_id AND DC.parent_column_id = c.column_id " +
                                         " WHERE o.name = '" + kTable.Replace("'", "''") + "'";
-                                else
-                                    cmdSQLM = @"SELECT dc.object_id AS ConstraintID, DC.name AS ConstraintName, O.object_id AS TableID, O.name AS TableName, C.object_id AS ColumnID, C.name AS ColName " +
-                                        " FROM sys.default_constraints AS DC LEFT JOIN " +
-                                        "sys.objects AS O ON O.object_id = DC.parent_object_id LEFT JOIN " +
-                                        "sys.columns c ON o.object_id = c.object_id AND DC.parent_column_id = c.column_id " +
-                                        " WHERE o.name = '" + kTable.Replace("'", "''") + "'";
+                                else // il server più vecchio non ha le viste sys.*: i default sono oggetti 'D' di sysobjects
+                                    cmdSQLM = @"SELECT DC.id AS ConstraintID, DC.name AS ConstraintName, O.id AS TableID, O.name AS TableName, C.id AS ColumnID, C.name AS ColName " +
+                                        " FROM sysobjects AS DC LEFT JOIN " +
+                                        "sysobjects AS O ON O.id = DC.parent_obj LEFT JOIN " +
+                                        "syscolumns c ON O.id = c.id AND DC.id = c.cdefault " +
+                                        " WHERE DC.xtype = 'D' AND O.name = @tabella";
 
                                 WTDataAdapter odaSlaveCnst = new WTDataAdapter(cmdSQLM, oConnSlave);
+                                if (iVersioneSQL < 9)
+                                    odaSlaveCnst.AddSelectParameter("@tabella", SqlDbType.NVarChar, kTable);
                                 odaSlaveCnst.Fill(SlaveCnst);
                                 DataColumn[] ColName = new DataColumn[1];
                                 ColName[0] = SlaveCnst.Columns["ColName"];
@@ -555,10 +571,8 @@ namespace Updater.Dati
                                     if (rMa["tipo"].ToString() == "sysname")
                                         continue;
 
-                                    keyCols[0] = rMa["name"].ToString();
-                                    keyCols[1] = rMa["tipo"].ToString();
-
-                                    DataRow drExist = SlaveCols.Rows.Find(keyCols);
+                                    DataRow[] drSameName = SlaveCols.Select("name = '" + rMa["name"].ToString().Replace("'", "''") + "' AND tipo <> 'sysname'");
+                                    DataRow drExist = drSameName.Length > 0 ? drSameName[0] : null;
                                     if (drExist != null)
                                     {
                                         // Defaults are compared after both sides are normalized; a
@@ -566,12 +580,12 @@ namespace Updater.Dati
                                         string sDefSl = drExist["def"] == System.DBNull.Value ? string.Empty : Dati.clsSincro.GetCorrectlyDefault(drExist["def"].ToString());
                                         string sDefMa = rMa["def"] == System.DBNull.Value ? string.Empty : Dati.clsSincro.GetCorrectlyDefault(rMa["def"].ToString());
 
-                                        // Stored length is in bytes, and nvarchar takes two bytes
-                                        // per character. A stored 100 therefore becomes 50, the
+                                        // Stored length is in bytes, and nvarchar and nchar take two
+                                        // bytes per character. A stored 100 therefore becomes 50, the
                                         // character count written into the ALTER text. Other types
                                         // are compared as stored.
-                                        int nLenMa = Convert.ToInt32(rMa["length"]) / (rMa["tipo"].ToString() != "nvarchar" ? 1 : 2);
-                                        int nLenSl = Convert.ToInt32(drExist["length"]) / (drExist["tipo"].ToString() != "nvarchar" ? 1 : 2);
+                                        int nLenMa = Convert.ToInt32(rMa["length"]) / (rMa["tipo"].ToString() != "nvarchar" && rMa["tipo"].ToString() != "nchar" ? 1 : 2);
+                                        int nLenSl = Convert.ToInt32(drExist["length"]) / (drExist["tipo"].ToString() != "nvarchar" && drExist["tipo"].ToString() != "nchar" ? 1 : 2);
                                         // Any difference in length, nullability or default text
                                         // triggers a full rewrite of the column definition.
                                         if (rMa["tipo"].ToString() != drExist["tipo"].ToString() || nLenMa != nLenSl
@@ -608,6 +622,7 @@ namespace Updater.Dati
                                             // written without a length.
                                             bool bUseLenTipo = rMa["xtype"].ToString() == "35" ||
                                                 rMa["xtype"].ToString() == "99" ||
+                                                rMa["xtype"].ToString() == "165" ||
                                                 rMa["xtype"].ToString() == "167" ||
                                                 rMa["xtype"].ToString() == "175" ||
                                                 rMa["xtype"].ToString() == "231" ||
@@ -619,10 +634,11 @@ namespace Updater.Dati
 
                                             // Example: with bUseLenTipo true, a nullable column
                                             // NOTE of type name nvarchar and stored length 40
-                                            // yields "[NOTE] [nvarchar](20)  NULL".
+                                            // yields "[NOTE] [nvarchar](20)  NULL". A stored length
+                                            // of -1 is written as max.
                                             string sDef = "[" + rMa["name"].ToString() + "] " +
                                                     "[" + rMa["tipo"].ToString() + "]" +
-                                                          (bUseLenTipo ? "(" + nLenMa.ToString() + ") " : " ")
+                                                          (bUseLenTipo ? "(" + (rMa["length"].ToString() == "-1" ? "max" : nLenMa.ToString()) + ") " : " ")
                                                           + sNull;
 
                                             string sRestoreColDef = string.Empty;
@@ -677,6 +693,7 @@ namespace Updater.Dati
                                         bool bUseLenTipo =
                                             rMa["xtype"].ToString() == "35" ||
                                                 rMa["xtype"].ToString() == "99" ||
+                                                rMa["xtype"].ToString() == "165" ||
                                                 rMa["xtype"].ToString() == "167" ||
                                                 rMa["xtype"].ToString() == "175" ||
                                                 rMa["xtype"].ToString() == "231" ||
@@ -705,12 +722,13 @@ namespace Updater.Dati
                                             }
                                         }
 
-                                        // Here the length is written as stored in the catalog.
-                                        // nLenMa, the per-character figure used by the ALTER path,
-                                        // is not used.
+                                        // The length is written in characters, as in the ALTER
+                                        // path: nvarchar and nchar take two bytes per character,
+                                        // and a stored length of -1 is written as max.
                                         string sAddCol = "[" + rMa["name"].ToString() + "] " +
                                                     "[" + rMa["tipo"].ToString() + "]" +
-                                                          (bUseLenTipo ? "(" + rMa["length"].ToString() + ") " : " ")
+                                                          (bUseLenTipo ? "(" + (rMa["length"].ToString() == "-1" ? "max" :
+                                                            (Convert.ToInt32(rMa["length"]) / (rMa["tipo"].ToString() != "nvarchar" && rMa["tipo"].ToString() != "nchar" ? 1 : 2)).ToString()) + ") " : " ")
                                                           + sNull + sDefault;
 
                                         // aggiungo le colonne
@@ -721,12 +739,13 @@ namespace Updater.Dati
                                 // cerco colonne da eliminare
                                 foreach (DataRow rSl in SlaveCols.Rows)
                                 {
-                                    // Slave columns with no master column of the same name and
-                                    // type are queued for dropping. These drops run after the adds
-                                    // and alters queued above for the same table.
-                                    keyCols[0] = rSl["name"].ToString();
-                                    keyCols[1] = rSl["tipo"].ToString();
-                                    if (MasterCols.Rows.Find(keyCols) == null)
+                                    // Slave columns with no master column of the same name are
+                                    // queued for dropping, once each: the sysname rows are
+                                    // skipped. These drops run after the adds and alters queued
+                                    // above for the same table.
+                                    if (rSl["tipo"].ToString() == "sysname")
+                                        continue;
+                                    if (MasterCols.Select("name = '" + rSl["name"].ToString().Replace("'", "''") + "'").Length == 0)
                                     {
                                         cmdSQL[iNrCmdSQL++] = "ALTER TABLE [" + kTable +
                                         "] DROP COLUMN " + rSl["name"].ToString();
@@ -734,20 +753,27 @@ namespace Updater.Dati
                                 }
 
                                 //cerco indicizzazioni mancanti
+                                string sPKName = String.Empty;
                                 foreach (DataRow rMa in MasterIndx.Rows)
                                 {
-                                    // Only master primary keys missing on the slave are added,
-                                    // each as a CLUSTERED key on the column of its index row.
-                                    // Non-key master indexes are not created for tables that
-                                    // already exist.
+                                    // Only master primary keys missing on the slave are added, as
+                                    // one CLUSTERED key over the columns of its index rows, which
+                                    // come one after the other in key order. Non-key master
+                                    // indexes are not created for tables that already exist.
                                     bool bFindIndx = false;
                                     foreach (DataRow rSl in SlaveIndx.Rows)
                                     {
                                         if (rSl["name"].ToString() == rMa["name"].ToString())
                                             bFindIndx = true;
                                     }
-                                    if (!bFindIndx && Convert.ToBoolean(rMa["is_primary_key"]))
+                                    if (!bFindIndx && Convert.ToBoolean(rMa["is_primary_key"]) && sPKName == rMa["name"].ToString())
                                     {
+                                        // stessa chiave: aggiungo la colonna prima della parentesi finale
+                                        cmdSQL[iNrCmdSQL - 1] = cmdSQL[iNrCmdSQL - 1].Insert(cmdSQL[iNrCmdSQL - 1].Length - 1, ", " + rMa["colname"].ToString());
+                                    }
+                                    else if (!bFindIndx && Convert.ToBoolean(rMa["is_primary_key"]))
+                                    {
+                                        sPKName = rMa["name"].ToString();
                                         cmdSQL[iNrCmdSQL++] = "ALTER TABLE [" + kTable +
                                             "] ADD " +
                                            "CONSTRAINT " + rMa["name"].ToString() + "  PRIMARY KEY " +
@@ -806,6 +832,7 @@ namespace Updater.Dati
                                                 bPK = false;
 
                                                 indexCreate = indexCreate + " CREATE " +
+                                                    (Convert.ToBoolean(rIndx["is_unique"]) ? "UNIQUE " : "") +
                                                     rIndx["type_desc"].ToString() +  // CLUSTERED o NONCLUSTERED
                                                     " INDEX [" + rIndx["name"].ToString() + "] ON [" +
                                                     kTable + "] ( \n";
@@ -852,8 +879,10 @@ namespace Updater.Dati
                                 {
                                     if (rCols["tipo"].ToString().ToUpper() != "SYSNAME")
                                     {
-                                        // The same length-bearing codes as in the alter path, plus
-                                        // one more. A stored length of -1 is written as max.
+                                        // The same length-bearing codes as in the alter path. The
+                                        // length is written in characters, so nvarchar and nchar
+                                        // halve their stored bytes; a stored length of -1 is
+                                        // written as max.
                                         bUseLen = rCols["xtype"].ToString() == "35" || rCols["xtype"].ToString() == "99" || rCols["xtype"].ToString() == "165" || rCols["xtype"].ToString() == "167" || rCols["xtype"].ToString() == "175" ||
                                             rCols["xtype"].ToString() == "231" ||
                                             rCols["xtype"].ToString() == "239";
@@ -866,7 +895,8 @@ namespace Updater.Dati
                                         string sColCreate;
                                         sColCreate = "[" + rCols["name"].ToString() + "] " +
                                                     "[" + rCols["tipo"].ToString() + "]" +
-                                                          (bUseLen ? "(" + (rCols["length"].ToString() == "-1" ? "max" : rCols["length"].ToString()) + ") " : " ")
+                                                          (bUseLen ? "(" + (rCols["length"].ToString() == "-1" ? "max" :
+                                                            (Convert.ToInt32(rCols["length"]) / (rCols["xtype"].ToString() == "231" || rCols["xtype"].ToString() == "239" ? 2 : 1)).ToString()) + ") " : " ")
                                                           + sNull + sDef;
 
                                         // Every column ends with a comma; the primary key clause
@@ -1175,11 +1205,12 @@ namespace Updater.Dati
 
                                             // Example: a non-nullable character column NOME with
                                             // maximum length 50, whose code maps to TEXT, yields
-                                            // "[NOME] TEXT (50)  NOT NULL".
+                                            // "[NOME] TEXT (50)  NOT NULL"; a master default follows
+                                            // as DEFAULT and its text.
                                             string sDefine = "[" + rMa["COLUMN_NAME"].ToString() + "] " +
                                                 sColType + " " +
                                                       (bcharType ? "(" + rMa["CHARACTER_MAXIMUM_LENGTH"].ToString() + ") " : " ")
-                                                      + sNull;
+                                                      + sNull + (sDefMa != string.Empty ? " DEFAULT " + sDefMa : "");
 
 
                                             cmdSQL[iNrCmdSQL++] = "ALTER TABLE [" + kTable + 
@@ -1498,6 +1529,8 @@ namespace Updater.Dati
                     _ret = 8;
             }
 
+            oConn.Close();
+            oConn.Dispose();
             return _ret;
         }
 
@@ -1524,6 +1557,7 @@ namespace Updater.Dati
                 sqlCommand.Connection.Open();
                 DataTable myDataTable = new DataTable();
                 myDataTable.Load(sqlCommand.ExecuteReader(System.Data.CommandBehavior.KeyInfo));
+                sqlCommand.Connection.Close();
 
                 if (!myDataTable.Columns.Contains("NR"))
                 {
@@ -1563,6 +1597,8 @@ namespace Updater.Dati
                         alterDT.sqlCommand.CommandTimeout = 0;
 
                         alterDT.ExecuteNonQuery();
+
+                        odr.Close();
                     }
                     catch (Exception exc)
                     {
@@ -1598,6 +1634,7 @@ namespace Updater.Dati
 
                         WTCommand alterDT = new WTCommand(alterCommand, odr);
                         alterDT.ExecuteNonQuery();
+                        odr.Close();
                     }
                     catch (Exception exc)
                     {
@@ -1620,6 +1657,8 @@ namespace Updater.Dati
                         alterDT.sqlCommand.CommandTimeout = 0;
 
                         alterDT.ExecuteNonQuery();
+
+                        odr.Close();
                     }
                     catch (Exception exc)
                     {
@@ -1730,6 +1769,7 @@ namespace Updater.Dati
                         alterDT = new WTCommand(alterCommand, odr);
                         alterDT.sqlCommand.CommandTimeout = 0;
                         alterDT.ExecuteNonQuery();
+                        odr.Close();
                     }
                     catch (Exception exc)
                     {
@@ -1756,6 +1796,8 @@ namespace Updater.Dati
                         alterDT.sqlCommand.CommandTimeout = 0;
 
                         alterDT.ExecuteNonQuery();
+
+                        odr.Close();
                     }
                     catch (Exception exc)
                     {
@@ -1863,6 +1905,7 @@ namespace Updater.Dati
                         alterDT = new WTCommand(sCommnadName, odr);
                         alterDT.sqlCommand.CommandTimeout = 0;
                         alterDT.ExecuteNonQuery();
+                        odr.Close();
                     }
                     catch (Exception exc)
                     {
@@ -2070,6 +2113,9 @@ namespace Updater.Dati
                         trans.Rollback();
                         _ret = false;
                     }
+                    oConnSlave.Close();
+                    oConnMaster.Dispose();
+                    oConnSlave.Dispose();
                     #endregion
                 }
                 else if (tipo == DBTipo.Access)
@@ -2171,6 +2217,9 @@ namespace Updater.Dati
                         trans.Rollback();
                         _ret = false;
                     }
+                    oConnSlave.Close();
+                    oConnMaster.Dispose();
+                    oConnSlave.Dispose();
 
                     #endregion
                 }

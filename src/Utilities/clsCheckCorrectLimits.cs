@@ -62,7 +62,7 @@ namespace Updater.Utilities
         /// <summary>
         /// Example: given a row whose IDDETT is A1 and whose ID is B7, ID(a1)*2 becomes ID(B7)*2.
         /// The lookup ignores case, and an ID with no matching row is left as is. Any exception,
-        /// such as ID( with no closing parenthesis, returns an empty string.
+        /// such as ID( with no closing parenthesis, returns the formula as translated so far.
         /// </summary>
         private string TraduciFormula(string sValFormula, DataView dtRel)
         {
@@ -102,7 +102,7 @@ namespace Updater.Utilities
             }
             catch
             {
-                retVal = string.Empty;
+                retVal = sValFormula;
             }
             return retVal;
         }

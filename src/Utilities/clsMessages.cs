@@ -169,7 +169,7 @@ namespace Updater.Utilities
         public string EN_LAB_PATH = "Path Tele.NET";
 
         //toolTip
-        public string EN_TT_BTN_CLOSE = "cLOSE";
+        public string EN_TT_BTN_CLOSE = "Close";
 
         public string EN_TT_BTN_COPY = "Copy";
         public string EN_TT_BTN_UPDATE = "Start updating";

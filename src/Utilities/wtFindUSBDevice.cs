@@ -51,7 +51,8 @@ namespace Updater.Utilities
                 ManagementObjectCollection moc = mos.Get();
 
                 retValue = moc.Count > 0;
-                
+                moc.Dispose();
+                mos.Dispose();
             }
             catch (Exception ex)
             {
@@ -103,6 +104,7 @@ namespace Updater.Utilities
                 
             }
 
+            devices.Clear();
             foreach (ManagementObject mo in moc)
             {
                 devices.Add(new wtUSBDeviceInfo(
@@ -113,6 +115,7 @@ namespace Updater.Utilities
             }
 
             moc.Dispose();
+            mos.Dispose();
             return devices;
         }
 
