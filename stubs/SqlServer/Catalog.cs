@@ -1,8 +1,8 @@
 // Stand-in for SQL Server: the catalog of one database. SQLite keeps the rows; the SQL Server side
 // of each table (column types and lengths, defaults and their constraint names, primary key and
 // index names, object ids) is kept as JSON in the table __catalog of the same file, so that it
-// commits and rolls back with the data. The sys.* and sysobjects views are made from it as
-// temporary tables before a query that reads them.
+// commits and rolls back with the data. The sys.* views and the old catalog tables (sysobjects,
+// syscolumns, sysindexes ...) are made from it as temporary tables before a query that reads them.
 using System.Globalization;
 using System.Text;
 using System.Text.Json;
@@ -120,7 +120,7 @@ class Catalog
     {
         var views = new Dictionary<string, string>
         {
-            ["sysobjects"] = "id int, name nvarchar(128), xtype char(2), type char(2)",
+            ["sysobjects"] = "id int, name nvarchar(128), xtype char(2), type char(2), parent_obj int",
             ["sys_objects"] = "object_id int, name nvarchar(128), type char(2)",
             ["sys_syscolumns"] = "id int, colid smallint, name nvarchar(128), xtype tinyint, length smallint, isnullable int, cdefault int, collation nvarchar(128)",
             ["sys_columns"] = "object_id int, column_id int, name nvarchar(128)",
@@ -133,6 +133,11 @@ class Catalog
             ["sys_database_files"] = "file_id int, type tinyint, type_desc nvarchar(60), name nvarchar(128), physical_name nvarchar(260)",
             ["sysprocesses"] = "spid smallint, dbid smallint",
             ["sysdatabases"] = "dbid smallint, name nvarchar(128)",
+            ["syscolumns"] = "id int, colid smallint, name nvarchar(128), xtype tinyint, length smallint, isnullable int, cdefault int, collation nvarchar(128)",
+            ["systypes"] = "name nvarchar(128), xtype tinyint",
+            ["syscomments"] = "id int, text nvarchar(4000)",
+            ["sysindexes"] = "id int, indid smallint, name nvarchar(128), status int",
+            ["sysindexkeys"] = "id int, indid smallint, colid smallint, keyno smallint",
         };
         foreach (var v in views)
         {
@@ -141,7 +146,7 @@ class Catalog
         }
         foreach (var t in Tables)
         {
-            Exec(conn, "INSERT INTO sysobjects VALUES (@id, @name, 'U', 'U')", ("@id", t.Id), ("@name", t.Name));
+            Exec(conn, "INSERT INTO sysobjects VALUES (@id, @name, 'U', 'U', 0)", ("@id", t.Id), ("@name", t.Name));
             Exec(conn, "INSERT INTO sys_objects VALUES (@id, @name, 'U')", ("@id", t.Id), ("@name", t.Name));
             for (int i = 0; i < t.Columns.Count; i++)
             {
@@ -153,6 +158,7 @@ class Catalog
                 if (c.DefaultId != 0)
                 {
                     Exec(conn, "INSERT INTO sys_syscomments VALUES (@id, @text)", ("@id", c.DefaultId), ("@text", c.Default));
+                    Exec(conn, "INSERT INTO sysobjects VALUES (@id, @name, 'D', 'D', @table)", ("@id", c.DefaultId), ("@name", c.DefaultName), ("@table", t.Id));
                     Exec(conn, "INSERT INTO sys_default_constraints VALUES (@id, @name, @table, @colid, @text)",
                         ("@id", c.DefaultId), ("@name", c.DefaultName), ("@table", t.Id), ("@colid", i + 1), ("@text", c.Default));
                 }
@@ -174,6 +180,12 @@ class Catalog
         foreach (var type in TypeIds)
             Exec(conn, "INSERT INTO sys_types VALUES (@name, @id, @id)", ("@name", type.Key), ("@id", type.Value));
         Exec(conn, "INSERT INTO sys_types VALUES ('sysname', 231, 256)");
+        // The old catalog: status bit 2 marks a unique index, 2048 a primary key.
+        Exec(conn, "INSERT INTO syscolumns SELECT * FROM sys_syscolumns");
+        Exec(conn, "INSERT INTO systypes SELECT name, system_type_id FROM sys_types");
+        Exec(conn, "INSERT INTO syscomments SELECT * FROM sys_syscomments");
+        Exec(conn, "INSERT INTO sysindexes SELECT object_id, index_id, name, 2 * is_unique + 2048 * is_primary_key FROM sys_indexes");
+        Exec(conn, "INSERT INTO sysindexkeys SELECT * FROM sys_sysindexkeys");
         string file = server.PathOf(database);
         Exec(conn, "INSERT INTO sys_database_files VALUES (1, 0, 'ROWS', @name, @path)", ("@name", database), ("@path", file));
         Exec(conn, "INSERT INTO sys_database_files VALUES (2, 1, 'LOG', @name, @path)", ("@name", database + "_log"), ("@path", Path.ChangeExtension(file, ".ldf")));
@@ -187,8 +199,8 @@ class Catalog
     {
         var s = new StringBuilder("[" + c.Name + "] ");
         s.Append(c.Type);
-        if (c.Length != 0 && (c.SqlType.IsString || c.SqlType.IsBinary) && c.Type is not ("text" or "ntext" or "image"))
-            s.Append("(" + (c.Length < 0 ? "max" : c.Length.ToString(CultureInfo.InvariantCulture)) + ")");
+        if (c.Length > 0 && (c.SqlType.IsString || c.SqlType.IsBinary) && c.Type is not ("text" or "ntext" or "image"))
+            s.Append("(" + c.Length.ToString(CultureInfo.InvariantCulture) + ")");
         if (c.Type is "decimal" or "numeric") s.Append("(" + c.Precision + "," + c.Scale + ")");
         if (c.SqlType.IsString || c.Type == "uniqueidentifier") s.Append(" COLLATE NOCASE");
         if (!c.Nullable) s.Append(" NOT NULL");

@@ -11,16 +11,18 @@ class Server
     public static long TransactionIds;
     public readonly string DataDir;
     public readonly string MachineName;
+    public readonly bool Sql2000;
 
     readonly object _lock = new object();
     readonly List<(string name, string path, int dbid)> _databases = new List<(string, string, int)>();
     readonly Dictionary<int, Session> _sessions = new Dictionary<int, Session>();
     int _nextSpid = 51;
 
-    public Server(string dataDir, string machineName)
+    public Server(string dataDir, string machineName, bool sql2000)
     {
         DataDir = Path.GetFullPath(dataDir);
         MachineName = machineName;
+        Sql2000 = sql2000;
         Directory.CreateDirectory(DataDir);
         string list = Path.Combine(DataDir, "databases.txt");
         if (File.Exists(list))

@@ -163,12 +163,14 @@ static class Sql
             if (i < t.Count && (t[i].Is("TRAN") || t[i].Is("TRANSACTION") || t[i].Is("WORK"))) cur.Tokens.Add(t[i++]);
             return new List<Statement> { cur };
         }
-        int d = 0;
+        int d = 0, cases = 0;
         while (i < t.Count)
         {
             var tok = t[i];
             if (d == 0 && tok.IsP(";")) { i++; break; }
-            if (d == 0 && tok.Kind == Kind.Word && Starters.Contains(tok.Text) && !Continues(cur.Tokens, tok)) break;
+            if (tok.Is("CASE")) cases++;
+            else if (tok.Is("END") && cases > 0) cases--;
+            else if (d == 0 && tok.Kind == Kind.Word && Starters.Contains(tok.Text) && !Continues(cur.Tokens, tok)) break;
             if (tok.IsP("(")) d++;
             if (tok.IsP(")")) d--;
             cur.Tokens.Add(tok);
@@ -218,7 +220,8 @@ static class Sql
 
 partial class Session
 {
-    static readonly string Version = "Microsoft SQL Server 2005 - 9.00.5000.00 (Intel X86) stand-in over SQLite";
+    string Version => _server.Sql2000 ? "Microsoft SQL Server  2000 - 8.00.2039 (Intel X86) stand-in over SQLite"
+        : "Microsoft SQL Server 2005 - 9.00.5000.00 (Intel X86) stand-in over SQLite";
 
     /// <summary>Runs a batch; false when it stopped at an error.</summary>
     public bool Execute(string sql, Dictionary<string, object> parameters, bool inProc)
@@ -373,12 +376,14 @@ partial class Session
             if (k.Is("master") && next != null && next.IsP("..")) { i++; catalog = true; continue; }
             if (k.Is("sys") && next != null && next.IsP(".") && i + 2 < t.Count)
             {
+                if (_server.Sql2000) throw new SqlError(208, "Invalid object name 'sys." + t[i + 2].Value + "'.");
                 s.Append("sys_" + t[i + 2].Value + " ");
                 i += 2;
                 catalog = true;
                 continue;
             }
-            if (k.Kind == Kind.Word && (k.Is("sysobjects") || k.Is("sysprocesses") || k.Is("sysdatabases"))) catalog = true;
+            if (k.Kind == Kind.Word && (k.Is("sysobjects") || k.Is("sysprocesses") || k.Is("sysdatabases") || k.Is("syscolumns")
+                || k.Is("systypes") || k.Is("syscomments") || k.Is("sysindexes") || k.Is("sysindexkeys"))) catalog = true;
             if (k.Kind == Kind.String) { s.Append("'" + k.Value.Replace("'", "''") + "' "); continue; }
             if (k.Kind == Kind.Var && k.Text.StartsWith("@@"))
             {
@@ -461,7 +466,9 @@ partial class Session
             var row = schema.Rows[i];
             var table = row["BaseTableName"] is string name ? catalog.Find(name) : null;
             var col = table?.Col(row["BaseColumnName"] as string);
-            var c = new ResultColumn { Name = r.GetName(i), Type = col?.SqlType ?? TypeOf(r.GetDataTypeName(i)) };
+            // An expression over no rows has no type in SQLite: it goes out as sql_variant.
+            var type = !r.HasRows && r.GetDataTypeName(i) == "BLOB" ? new SqlType("sql_variant") : TypeOf(r.GetDataTypeName(i));
+            var c = new ResultColumn { Name = r.GetName(i), Type = col?.SqlType ?? type };
             if (col != null)
             {
                 c.BaseTable = table.Name;

@@ -448,6 +448,7 @@ partial class Session
             case "tinyint": U8(0x26); U8(1); break;
             case "bit": U8(0x68); U8(1); break;
             case "uniqueidentifier": U8(0x24); U8(16); break;
+            case "sql_variant": U8(0x62); I32(8009); break;
             case "datetime": case "smalldatetime": case "date": U8(0x6F); U8(8); break;
             case "float": U8(0x6D); U8(8); break;
             case "real": U8(0x6D); U8(4); break;

@@ -59,5 +59,17 @@ namespace Updater.Tests
             Assert.NotEmpty(msg);
             Assert.Equal(1, StandIn.Default.Query(slave, "SELECT * FROM VARIABILI").Rows.Count);
         }
+
+        [Fact]
+        public void AMissingMasterTableFails()
+        {
+            string master = StandIn.Default.NewDatabase("CREATE TABLE ALTRA (ID int NOT NULL);");
+            string slave = StandIn.Default.NewDatabase(Schema + "INSERT INTO VARIABILI VALUES (1, 'Z', 'C', 1);");
+            string msg;
+            bool ok = clsSincro.SincroContenuto(StandIn.Default.Conn(master), StandIn.Default.Conn(slave), "VARIABILI", clsSincro.DBTipo.MSSQL, clsSincro.DBUpdate.substitute, new[] { "ID" }, new string[0], out msg);
+            Assert.False(ok);
+            Assert.Contains("VARIABILI", msg);
+            Assert.Equal(1, StandIn.Default.Query(slave, "SELECT * FROM VARIABILI").Rows.Count);
+        }
     }
 }

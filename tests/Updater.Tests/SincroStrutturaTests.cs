@@ -22,9 +22,17 @@ namespace Updater.Tests
             " CONSTRAINT [PK_ANAGRAFICA] PRIMARY KEY CLUSTERED ([ID] ASC));" +
             "INSERT INTO ANAGRAFICA (ID, NOME, NOTE, VECCHIA) VALUES (1, 'Uno', 'nota', 5);";
 
-        static bool Sync(string master, string slave, out string msg, out bool already)
+        static bool Sync(string master, string slave, out string msg, out bool already, StandIn sql = null)
         {
-            return clsSincro.SincroStruttura(StandIn.Default.Conn(master), StandIn.Default.Conn(slave), "DBREL", clsSincro.DBTipo.MSSQL, out msg, out already);
+            sql = sql ?? StandIn.Default;
+            return clsSincro.SincroStruttura(sql.Conn(master), sql.Conn(slave), "DBREL", clsSincro.DBTipo.MSSQL, out msg, out already);
+        }
+
+        static string[] Indexes(string db, string table)
+        {
+            return StandIn.Default.Query(db, "SELECT i.name, i.is_unique, c.name FROM sys.indexes i INNER JOIN sys.index_columns k ON k.object_id = i.object_id AND k.index_id = i.index_id" +
+                " INNER JOIN sys.columns c ON c.object_id = k.object_id AND c.column_id = k.column_id INNER JOIN sysobjects o ON o.id = i.object_id WHERE o.name = @p0 ORDER BY i.name, k.key_ordinal", table)
+                .Rows.Cast<DataRow>().Select(r => r[0] + " " + r[1] + " " + r[2]).ToArray();
         }
 
         static string[] Columns(string db, string table)
@@ -51,6 +59,42 @@ namespace Updater.Tests
             var row = StandIn.Default.Query(slave, "SELECT * FROM ANAGRAFICA").Rows[0];
             Assert.Equal("nota", row["NOTE"]);
             Assert.Equal(0, row["STATO"]);
+        }
+
+        [Fact]
+        public void KeepsTypesLengthsKeysAndIndexes()
+        {
+            string master = StandIn.Default.NewDatabase("CREATE TABLE DBREL (DBREL varchar(20) NOT NULL); INSERT INTO DBREL VALUES ('2.5.0');" +
+                "CREATE TABLE [MISURE] ([ID] [int] NOT NULL, [CANALE] [int] NOT NULL, [VARIA] [varchar](10) NULL, [TESTO] [nvarchar](max) NOT NULL, [DATI] [varbinary](50) NULL," +
+                " [ETICHETTA] [nvarchar](40) NULL, CONSTRAINT [PK_MISURE] PRIMARY KEY CLUSTERED ([ID] ASC, [CANALE] ASC));" +
+                "CREATE TABLE [NUOVA] ([ID] [int] NOT NULL, [A] [int] NULL, [B] [int] NULL, [C] [int] NULL, [SIGLA] [nchar](5) NULL, [NOTA] [nvarchar](30) NULL," +
+                " CONSTRAINT [PK_NUOVA] PRIMARY KEY CLUSTERED ([ID] ASC));" +
+                "CREATE UNIQUE NONCLUSTERED INDEX [IX_NUOVA_AC] ON [NUOVA] ([A] ASC, [C] ASC); CREATE NONCLUSTERED INDEX [IX_NUOVA_B] ON [NUOVA] ([B] ASC);");
+            string slave = StandIn.Default.NewDatabase("CREATE TABLE DBREL (DBREL varchar(20) NOT NULL); INSERT INTO DBREL VALUES ('2.4.9');" +
+                "CREATE TABLE [MISURE] ([ID] [int] NOT NULL, [CANALE] [int] NOT NULL, [VARIA] [int] NULL, [TESTO] [nvarchar](max) NULL, [DATI] [varbinary](20) NULL, [VECCHIA] [nvarchar](20) NULL);" +
+                "INSERT INTO MISURE (ID, CANALE, VARIA, TESTO) VALUES (1, 2, 5, 'testo');");
+            string msg; bool already;
+            Assert.True(Sync(master, slave, out msg, out already), msg);
+
+            foreach (var table in new[] { "MISURE", "NUOVA" })
+            {
+                Assert.Equal(Columns(master, table), Columns(slave, table));
+                Assert.Equal(Indexes(master, table), Indexes(slave, table));
+            }
+            Assert.Equal("testo", StandIn.Default.Query(slave, "SELECT TESTO FROM MISURE").Rows[0][0]);
+        }
+
+        [Fact]
+        public void WorksOnTheOlderServer()
+        {
+            var old = new StandIn(null, "2000");
+            string master = old.NewDatabase(Master + "INSERT INTO DBREL VALUES ('2.5.0');");
+            string slave = old.NewDatabase(Slave + "INSERT INTO DBREL VALUES ('2.4.9');");
+            string msg; bool already;
+            Assert.True(Sync(master, slave, out msg, out already, old), msg);
+            var stato = old.Query(slave, "SELECT c.text FROM syscolumns a INNER JOIN syscomments c ON a.cdefault = c.id INNER JOIN sysobjects o ON o.id = a.id" +
+                " WHERE o.name = 'ANAGRAFICA' AND a.name = 'STATO'");
+            Assert.Equal("((1))", stato.Rows[0][0]);
         }
 
         [Fact]

@@ -16,7 +16,7 @@ namespace Updater.Tests
 
         public readonly int Port;
 
-        public StandIn(string machineName)
+        public StandIn(string machineName, string version = null)
         {
             string root = AppDomain.CurrentDomain.BaseDirectory;
             while (!Directory.Exists(Path.Combine(root, "stubs"))) root = Path.GetDirectoryName(root.TrimEnd('/'));
@@ -26,7 +26,7 @@ namespace Updater.Tests
             Port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
             var info = new ProcessStartInfo("dotnet", "\"" + dll + "\" --port " + Port + " --data \"" + Ui.NewDir() + "\" --parent-pid " + Process.GetCurrentProcess().Id
-                + (machineName == null ? "" : " --machine-name " + machineName))
+                + (machineName == null ? "" : " --machine-name " + machineName) + (version == null ? "" : " --version " + version))
             {
                 UseShellExecute = false,
                 RedirectStandardOutput = true,

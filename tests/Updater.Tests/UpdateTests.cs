@@ -83,16 +83,27 @@ namespace Updater.Tests
             string dir = Ui.NewDir();
             File.Copy("/bin/sleep", Path.Combine(dir, "TeleNet"));
             var teleNet = System.Diagnostics.Process.Start(Path.Combine(dir, "TeleNet"), "120");
+            var second = System.Diagnostics.Process.Start(Path.Combine(dir, "TeleNet"), "120");
             var p = new Package(StandIn.Default, new Version(2023, 1, 0, 0), new Version(2024, 1, 0, 0), sdCardOnly: "S");
-            using (var form = p.Window())
+            try
             {
-                Ui.Click(form, "btnUpdate_Click");
-                Assert.True(Ui.Field<System.Windows.Forms.Button>(form, "btnCloseApp").Visible);
-                Assert.Equal(_msg.GetMessage(_msg.MSG_APPSTART), Ui.Info(form));
-                Ui.Click(form, "btnCloseApp_Click");
-                Ui.WaitWorker(form);
-                Assert.True(teleNet.WaitForExit(5000));
-                Assert.Equal(_msg.GetMessage(_msg.MSG_END_OK), Ui.Info(form));
+                using (var form = p.Window())
+                {
+                    Ui.Click(form, "btnUpdate_Click");
+                    Assert.True(Ui.Field<System.Windows.Forms.Button>(form, "btnCloseApp").Visible);
+                    Assert.Equal(_msg.GetMessage(_msg.MSG_APPSTART), Ui.Info(form));
+                    Ui.Click(form, "btnCloseApp_Click");
+                    Ui.WaitWorker(form);
+                    Assert.True(teleNet.WaitForExit(5000));
+                    Assert.True(second.WaitForExit(5000));
+                    Assert.Equal(_msg.GetMessage(_msg.MSG_END_OK), Ui.Info(form));
+                }
+            }
+            finally
+            {
+                // A process left running would stop the next tests' updates.
+                foreach (var left in new[] { teleNet, second })
+                    if (!left.HasExited) { left.Kill(); left.WaitForExit(); }
             }
         }
 
@@ -152,6 +163,22 @@ namespace Updater.Tests
                 Assert.Equal(5, Ui.Field<System.Windows.Forms.Label>(form, "img").ImageIndex);
             }
             Assert.Equal("2025.01.01", sql.Query("TELENET", "SELECT DBREL FROM DBREL").Rows[0][0]);
+
+            // The new program files cannot be copied (a file stands where a folder goes): the
+            // database steps that follow succeed, and still the update ends in Restore.
+            p = new Package(new StandIn(null), new Version(2023, 1, 0, 0), new Version(2024, 1, 0, 0));
+            p.Telenet("2023.09.01");
+            Directory.CreateDirectory(Path.Combine(p.Dir, "EXE", "Lingue"));
+            File.WriteAllText(Path.Combine(p.Dir, "EXE", "Lingue", "it.txt"), "nuova");
+            File.WriteAllText(Path.Combine(p.Installation, "Lingue"), "vecchia");
+            using (var form = p.Window())
+            {
+                Ui.Update(form);
+                string log = Ui.Log(form);
+                Assert.Contains(_msg.GetMessage(_msg.MSG_RESTORE_DB), log);
+                Assert.DoesNotContain(_msg.GetMessage(_msg.MSG_END_OK), log);
+                Assert.Equal(5, Ui.Field<System.Windows.Forms.Label>(form, "img").ImageIndex);
+            }
         }
 
         [Fact]
