@@ -620,10 +620,9 @@ namespace Updater.Dati
                                             // These xtype codes pick the types whose definition
                                             // carries a length in parentheses; all other types are
                                             // written without a length.
-                                            bool bUseLenTipo = rMa["xtype"].ToString() == "35" ||
-                                                rMa["xtype"].ToString() == "99" ||
-                                                rMa["xtype"].ToString() == "165" ||
+                                            bool bUseLenTipo = rMa["xtype"].ToString() == "165" ||
                                                 rMa["xtype"].ToString() == "167" ||
+                                                rMa["xtype"].ToString() == "173" ||
                                                 rMa["xtype"].ToString() == "175" ||
                                                 rMa["xtype"].ToString() == "231" ||
                                                 rMa["xtype"].ToString() == "239";
@@ -688,13 +687,12 @@ namespace Updater.Dati
                                     }
                                     else
                                     {
-                                        // The master column has no slave column with the same name
-                                        // and type, so an ADD is queued.
+                                        // The master column has no slave column with the same name,
+                                        // so an ADD is queued.
                                         bool bUseLenTipo =
-                                            rMa["xtype"].ToString() == "35" ||
-                                                rMa["xtype"].ToString() == "99" ||
                                                 rMa["xtype"].ToString() == "165" ||
                                                 rMa["xtype"].ToString() == "167" ||
+                                                rMa["xtype"].ToString() == "173" ||
                                                 rMa["xtype"].ToString() == "175" ||
                                                 rMa["xtype"].ToString() == "231" ||
                                                 rMa["xtype"].ToString() == "239";
@@ -883,7 +881,7 @@ namespace Updater.Dati
                                         // length is written in characters, so nvarchar and nchar
                                         // halve their stored bytes; a stored length of -1 is
                                         // written as max.
-                                        bUseLen = rCols["xtype"].ToString() == "35" || rCols["xtype"].ToString() == "99" || rCols["xtype"].ToString() == "165" || rCols["xtype"].ToString() == "167" || rCols["xtype"].ToString() == "175" ||
+                                        bUseLen = rCols["xtype"].ToString() == "165" || rCols["xtype"].ToString() == "167" || rCols["xtype"].ToString() == "173" || rCols["xtype"].ToString() == "175" ||
                                             rCols["xtype"].ToString() == "231" ||
                                             rCols["xtype"].ToString() == "239";
 

@@ -150,6 +150,8 @@ partial class Session
         i++;
         if (i < e.Count && e[i].IsP("("))
         {
+            if (c.Type is "text" or "ntext" or "image")
+                throw new SqlError(2716, "Column, parameter, or variable: Cannot specify a column width on data type " + c.Type + ".");
             c.Length = e[i + 1].Is("max") ? -1 : int.Parse(e[i + 1].Text, CultureInfo.InvariantCulture);
             i += 2;
             if (e[i].IsP(",")) { c.Scale = byte.Parse(e[i + 1].Text, CultureInfo.InvariantCulture); i += 2; }

@@ -67,7 +67,7 @@ namespace Updater.Tests
             string master = StandIn.Default.NewDatabase("CREATE TABLE DBREL (DBREL varchar(20) NOT NULL); INSERT INTO DBREL VALUES ('2.5.0');" +
                 "CREATE TABLE [MISURE] ([ID] [int] NOT NULL, [CANALE] [int] NOT NULL, [VARIA] [varchar](10) NULL, [TESTO] [nvarchar](max) NOT NULL, [DATI] [varbinary](50) NULL," +
                 " [ETICHETTA] [nvarchar](40) NULL, CONSTRAINT [PK_MISURE] PRIMARY KEY CLUSTERED ([ID] ASC, [CANALE] ASC));" +
-                "CREATE TABLE [NUOVA] ([ID] [int] NOT NULL, [A] [int] NULL, [B] [int] NULL, [C] [int] NULL, [SIGLA] [nchar](5) NULL, [NOTA] [nvarchar](30) NULL," +
+                "CREATE TABLE [NUOVA] ([ID] [int] NOT NULL, [A] [int] NULL, [B] [int] NULL, [C] [int] NULL, [SIGLA] [nchar](5) NULL, [NOTA] [nvarchar](30) NULL, [MEMO] [text] NULL, [FIRMA] [binary](8) NULL," +
                 " CONSTRAINT [PK_NUOVA] PRIMARY KEY CLUSTERED ([ID] ASC));" +
                 "CREATE UNIQUE NONCLUSTERED INDEX [IX_NUOVA_AC] ON [NUOVA] ([A] ASC, [C] ASC); CREATE NONCLUSTERED INDEX [IX_NUOVA_B] ON [NUOVA] ([B] ASC);");
             string slave = StandIn.Default.NewDatabase("CREATE TABLE DBREL (DBREL varchar(20) NOT NULL); INSERT INTO DBREL VALUES ('2.4.9');" +

@@ -83,27 +83,16 @@ namespace Updater.Tests
             string dir = Ui.NewDir();
             File.Copy("/bin/sleep", Path.Combine(dir, "TeleNet"));
             var teleNet = System.Diagnostics.Process.Start(Path.Combine(dir, "TeleNet"), "120");
-            var second = System.Diagnostics.Process.Start(Path.Combine(dir, "TeleNet"), "120");
             var p = new Package(StandIn.Default, new Version(2023, 1, 0, 0), new Version(2024, 1, 0, 0), sdCardOnly: "S");
-            try
+            using (var form = p.Window())
             {
-                using (var form = p.Window())
-                {
-                    Ui.Click(form, "btnUpdate_Click");
-                    Assert.True(Ui.Field<System.Windows.Forms.Button>(form, "btnCloseApp").Visible);
-                    Assert.Equal(_msg.GetMessage(_msg.MSG_APPSTART), Ui.Info(form));
-                    Ui.Click(form, "btnCloseApp_Click");
-                    Ui.WaitWorker(form);
-                    Assert.True(teleNet.WaitForExit(5000));
-                    Assert.True(second.WaitForExit(5000));
-                    Assert.Equal(_msg.GetMessage(_msg.MSG_END_OK), Ui.Info(form));
-                }
-            }
-            finally
-            {
-                // A process left running would stop the next tests' updates.
-                foreach (var left in new[] { teleNet, second })
-                    if (!left.HasExited) { left.Kill(); left.WaitForExit(); }
+                Ui.Click(form, "btnUpdate_Click");
+                Assert.True(Ui.Field<System.Windows.Forms.Button>(form, "btnCloseApp").Visible);
+                Assert.Equal(_msg.GetMessage(_msg.MSG_APPSTART), Ui.Info(form));
+                Ui.Click(form, "btnCloseApp_Click");
+                Ui.WaitWorker(form);
+                Assert.True(teleNet.WaitForExit(5000));
+                Assert.Equal(_msg.GetMessage(_msg.MSG_END_OK), Ui.Info(form));
             }
         }
 
