@@ -514,9 +514,10 @@ namespace Updater.Dati
 
                                 odaSlaveIndx.Fill(SlaveIndx);
 
-                                // Queues a DROP CONSTRAINT for each slave index whose name has no
-                                // master counterpart. sIndName skips a row only when it carries
-                                // the same index name as the row just before it.
+                                // Queues a DROP CONSTRAINT for each slave key or unique constraint
+                                // whose name has no master counterpart, and a DROP INDEX for each
+                                // such plain index. sIndName skips a row only when it carries the
+                                // same index name as the row just before it.
                                 string sIndName = String.Empty;
                                 foreach (DataRow rSl in SlaveIndx.Rows)
                                 {
@@ -528,9 +529,12 @@ namespace Updater.Dati
                                             if (rSl["name"].ToString() == rMa["name"].ToString())
                                                 bFindIndx = true;
                                         }
-                                        if (!bFindIndx)
+                                        if (!bFindIndx && (Convert.ToBoolean(rSl["is_primary_key"]) ||
+                                                (SlaveIndx.Columns.Contains("is_unique_constraint") && Convert.ToBoolean(rSl["is_unique_constraint"]))))
                                             cmdSQL[iNrCmdSQL++] = "ALTER TABLE [" + kTable + "] DROP CONSTRAINT  " +
                                                 rSl["name"].ToString();
+                                        else if (!bFindIndx)
+                                            cmdSQL[iNrCmdSQL++] = "DROP INDEX [" + kTable + "].[" + rSl["name"].ToString() + "]";
 
                                         sIndName = rSl["name"].ToString();
                                     }

@@ -210,6 +210,7 @@ partial class Session
             string name = t[i + 2].Value;
             var x = tb.Indexes.FirstOrDefault(o => o.Name.Equals(name, StringComparison.OrdinalIgnoreCase));
             var c = tb.Columns.FirstOrDefault(o => name.Equals(o.DefaultName, StringComparison.OrdinalIgnoreCase));
+            if (x != null && !x.PrimaryKey) throw new SqlError(3728, "'" + name + "' is not a constraint.");
             if (x != null) tb.Indexes.Remove(x);
             else if (c != null) { c.Default = null; c.DefaultName = null; c.DefaultId = 0; }
             else throw new SqlError(3728, "'" + name + "' is not a constraint.");
@@ -236,6 +237,17 @@ partial class Session
 
     void Drop(List<Token> t)
     {
+        if (t[1].Is("INDEX"))
+        {
+            var cat = Catalog.Load(Conn);
+            var on = cat.Get(t[2].Value);
+            string ix = Sql.Name(t, 2);
+            var x = on.Indexes.FirstOrDefault(o => !o.PrimaryKey && o.Name.Equals(ix, StringComparison.OrdinalIgnoreCase))
+                ?? throw new SqlError(3701, "Cannot drop the index '" + on.Name + "." + ix + "', because it does not exist or you do not have permission.");
+            on.Indexes.Remove(x);
+            cat.Rebuild(Conn, on);
+            return;
+        }
         if (!t[1].Is("TABLE")) throw new SqlError(156, "Incorrect syntax near the keyword '" + t[1].Text + "'.");
         var catalog = Catalog.Load(Conn);
         string name = Sql.Name(t, 2);

@@ -72,6 +72,7 @@ namespace Updater.Tests
                 "CREATE UNIQUE NONCLUSTERED INDEX [IX_NUOVA_AC] ON [NUOVA] ([A] ASC, [C] ASC); CREATE NONCLUSTERED INDEX [IX_NUOVA_B] ON [NUOVA] ([B] ASC);");
             string slave = StandIn.Default.NewDatabase("CREATE TABLE DBREL (DBREL varchar(20) NOT NULL); INSERT INTO DBREL VALUES ('2.4.9');" +
                 "CREATE TABLE [MISURE] ([ID] [int] NOT NULL, [CANALE] [int] NOT NULL, [VARIA] [int] NULL, [TESTO] [nvarchar](max) NULL, [DATI] [varbinary](20) NULL, [VECCHIA] [nvarchar](20) NULL);" +
+                "CREATE NONCLUSTERED INDEX [IX_MISURE_CANALE] ON [MISURE] ([CANALE] ASC);" +
                 "INSERT INTO MISURE (ID, CANALE, VARIA, TESTO) VALUES (1, 2, 5, 'testo');");
             string msg; bool already;
             Assert.True(Sync(master, slave, out msg, out already), msg);
