@@ -604,8 +604,8 @@ namespace Updater.Dati
                                             // A re-add on the master column is prepared to run
                                             // after the ALTER COLUMN, because SQL Server will not
                                             // alter a column that a primary key depends on. The
-                                            // re-add is always written as a CLUSTERED key on that
-                                            // single column.
+                                            // re-add is written as a CLUSTERED key on all the
+                                            // columns of that key, in key order.
                                             if (rMa["tipo"].ToString() != drExist["tipo"].ToString() || nLenMa != nLenSl)
                                             {
                                                 foreach (DataRow _r1 in SlaveIndx.Rows)
@@ -614,10 +614,16 @@ namespace Updater.Dati
                                                     if (_r1["colName"].ToString() == drExist["name"].ToString() && Convert.ToBoolean(_r1["is_primary_key"]))
                                                         cmdSQL[iNrCmdSQL++] = "ALTER TABLE [" + kTable + "] DROP CONSTRAINT [" + _r1["name"].ToString() + "]";
                                                     if (_r1["colName"].ToString() == rMa["name"].ToString() && Convert.ToBoolean(_r1["is_primary_key"]))
+                                                    {
+                                                        string sPKCols = String.Empty;
+                                                        foreach (DataRow _r2 in SlaveIndx.Rows)
+                                                            if (_r2["name"].ToString() == _r1["name"].ToString())
+                                                                sPKCols += (sPKCols == String.Empty ? "" : ", ") + _r2["colname"].ToString();
                                                         sRestoreColPK = "ALTER TABLE [" + kTable + "] ADD CONSTRAINT [" + _r1["name"].ToString() +
                                                             "] PRIMARY KEY " +
                                                                 "CLUSTERED (" +
-                                                                 _r1["colname"].ToString() + ")";
+                                                                 sPKCols + ")";
+                                                    }
                                                 }
                                             }
 

@@ -69,15 +69,17 @@ namespace Updater.Tests
                 " [ETICHETTA] [nvarchar](40) NULL, CONSTRAINT [PK_MISURE] PRIMARY KEY CLUSTERED ([ID] ASC, [CANALE] ASC));" +
                 "CREATE TABLE [NUOVA] ([ID] [int] NOT NULL, [A] [int] NULL, [B] [int] NULL, [C] [int] NULL, [SIGLA] [nchar](5) NULL, [NOTA] [nvarchar](30) NULL, [MEMO] [text] NULL, [FIRMA] [binary](8) NULL," +
                 " CONSTRAINT [PK_NUOVA] PRIMARY KEY CLUSTERED ([ID] ASC));" +
-                "CREATE UNIQUE NONCLUSTERED INDEX [IX_NUOVA_AC] ON [NUOVA] ([A] ASC, [C] ASC); CREATE NONCLUSTERED INDEX [IX_NUOVA_B] ON [NUOVA] ([B] ASC);");
+                "CREATE UNIQUE NONCLUSTERED INDEX [IX_NUOVA_AC] ON [NUOVA] ([A] ASC, [C] ASC); CREATE NONCLUSTERED INDEX [IX_NUOVA_B] ON [NUOVA] ([B] ASC);" +
+                "CREATE TABLE [CHIAVI] ([NUM] [int] NOT NULL, [COD] [varchar](10) NOT NULL, CONSTRAINT [PK_CHIAVI] PRIMARY KEY CLUSTERED ([NUM] ASC, [COD] ASC));");
             string slave = StandIn.Default.NewDatabase("CREATE TABLE DBREL (DBREL varchar(20) NOT NULL); INSERT INTO DBREL VALUES ('2.4.9');" +
                 "CREATE TABLE [MISURE] ([ID] [int] NOT NULL, [CANALE] [int] NOT NULL, [VARIA] [int] NULL, [TESTO] [nvarchar](max) NULL, [DATI] [varbinary](20) NULL, [VECCHIA] [nvarchar](20) NULL);" +
                 "CREATE NONCLUSTERED INDEX [IX_MISURE_CANALE] ON [MISURE] ([CANALE] ASC);" +
-                "INSERT INTO MISURE (ID, CANALE, VARIA, TESTO) VALUES (1, 2, 5, 'testo');");
+                "INSERT INTO MISURE (ID, CANALE, VARIA, TESTO) VALUES (1, 2, 5, 'testo');" +
+                "CREATE TABLE [CHIAVI] ([NUM] [int] NOT NULL, [COD] [varchar](5) NOT NULL, CONSTRAINT [PK_CHIAVI] PRIMARY KEY CLUSTERED ([NUM] ASC, [COD] ASC));");
             string msg; bool already;
             Assert.True(Sync(master, slave, out msg, out already), msg);
 
-            foreach (var table in new[] { "MISURE", "NUOVA" })
+            foreach (var table in new[] { "MISURE", "NUOVA", "CHIAVI" })
             {
                 Assert.Equal(Columns(master, table), Columns(slave, table));
                 Assert.Equal(Indexes(master, table), Indexes(slave, table));
