@@ -1264,19 +1264,27 @@ namespace Updater.Dati
                                 }
 
                                 //cerco indicizzazioni mancanti
+                                string sPKName = String.Empty;
                                 foreach (DataRow rMa in MasterIndxO)
                                 {
-                                    // Master primary keys missing on the slave are added as
-                                    // CLUSTERED keys on the column of each index row. Other
-                                    // missing indexes are not created.
+                                    // Master primary keys missing on the slave are added as one
+                                    // CLUSTERED key over the columns of its index rows, which the
+                                    // rowset gives one after the other. Other missing indexes are
+                                    // not created.
                                     bool bFindIndx = false;
                                     foreach (DataRow rSl in SlaveIndxO)
                                     {
                                         if (rSl["INDEX_NAME"].ToString() == rMa["INDEX_NAME"].ToString())
                                             bFindIndx = true;
                                     }
-                                    if (!bFindIndx && Convert.ToBoolean(rMa["PRIMARY_KEY"]))
+                                    if (!bFindIndx && Convert.ToBoolean(rMa["PRIMARY_KEY"]) && sPKName == rMa["INDEX_NAME"].ToString())
                                     {
+                                        // stessa chiave: aggiungo la colonna prima della parentesi finale
+                                        cmdSQL[iNrCmdSQL - 1] = cmdSQL[iNrCmdSQL - 1].Insert(cmdSQL[iNrCmdSQL - 1].Length - 1, ", " + rMa["COLUMN_NAME"].ToString());
+                                    }
+                                    else if (!bFindIndx && Convert.ToBoolean(rMa["PRIMARY_KEY"]))
+                                    {
+                                        sPKName = rMa["INDEX_NAME"].ToString();
                                         cmdSQL[iNrCmdSQL++] = "ALTER TABLE [" + kTable +
                                             "] ADD " +
                                            "CONSTRAINT " + rMa["INDEX_NAME"].ToString() + "  PRIMARY KEY " +
