@@ -237,19 +237,18 @@ partial class Session
 
     void Drop(List<Token> t)
     {
+        var catalog = Catalog.Load(Conn);
         if (t[1].Is("INDEX"))
         {
-            var cat = Catalog.Load(Conn);
-            var on = cat.Get(t[2].Value);
+            var on = catalog.Get(t[2].Value);
             string ix = Sql.Name(t, 2);
             var x = on.Indexes.FirstOrDefault(o => !o.PrimaryKey && o.Name.Equals(ix, StringComparison.OrdinalIgnoreCase))
                 ?? throw new SqlError(3701, "Cannot drop the index '" + on.Name + "." + ix + "', because it does not exist or you do not have permission.");
             on.Indexes.Remove(x);
-            cat.Rebuild(Conn, on);
+            catalog.Rebuild(Conn, on);
             return;
         }
         if (!t[1].Is("TABLE")) throw new SqlError(156, "Incorrect syntax near the keyword '" + t[1].Text + "'.");
-        var catalog = Catalog.Load(Conn);
         string name = Sql.Name(t, 2);
         var table = catalog.Find(name) ?? throw new SqlError(3701, "Cannot drop the table '" + name + "', because it does not exist or you do not have permission.");
         catalog.Tables.Remove(table);
