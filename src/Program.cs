@@ -4,10 +4,6 @@
  */
 using System;
 using System.Windows.Forms;
-#region Added Using
-using System.Xml.Xsl;
-#endregion Added Using
-
 
 namespace Updater
 {
