@@ -38,7 +38,7 @@ namespace Updater.Dati
         public const Updater.Dati.clsSincro.DBTipo DBTYPE = Updater.Dati.clsSincro.DBTipo.MSSQL;
         public const String DBName_MASTER = "TELENET_MASTER";
         public const String DBName = "TELENET";
-        public const String DBREL_TalbeName = "DBREL";
+        public const String DBREL_TableName = "DBREL";
 
         /// <summary>
         /// Returns a new list on each call, so callers may modify it freely. Matching is
