@@ -88,7 +88,7 @@ namespace Updater
                 return;
             }
             try { img.ImageIndex = iNr; }
-            catch { img.ImageIndex = 0; }
+            catch { img.ImageIndex = COSTANTI.ICON_START; }
         }
 
         /// <summary>   Metodo per uccidere i processi se aperti. </summary>
@@ -664,7 +664,7 @@ namespace Updater
 
                     string lingua = string.Empty;
                     Abilita(false);
-                    ChangeIcon(4);
+                    ChangeIcon(COSTANTI.ICON_SEARCH);
 
                     if (this.wt_MainPath.Visible == true && wt_MainPath.Text.Length > 0)
                     {                    
@@ -729,14 +729,14 @@ namespace Updater
                     {
                         if (this.wt_MainPath.Visible)
                         {
-                            ChangeIcon(5);
+                            ChangeIcon(COSTANTI.ICON_ERR);
                             Scrivi(_cls.GetMessage(_cls.MSG_NO_CONFIG), false);                            
                             Scrivi(_cls.GetMessage(_cls.MSG_ABORT), true);
                         }
                         else
                         {
                             Scrivi(_cls.GetMessage(_cls.MSG_NO_FIND), false);
-                            ChangeIcon(0);
+                            ChangeIcon(COSTANTI.ICON_START);
                         }
                         return;
                     }
@@ -799,7 +799,7 @@ namespace Updater
                     {                        
                         if (_sConnectionString != string.Empty)
                         {                        
-                            ChangeIcon(0);
+                            ChangeIcon(COSTANTI.ICON_START);
                             Scrivi(_cls.GetMessage(_cls.MSG_BACKUP), false);
 
                             bPartBackUp = SystemBackupSQL(_sPathMainApplication, _sConfigApplication, _isClient || _isSDCardOnly);
@@ -808,13 +808,13 @@ namespace Updater
                             if (bPartBackUp == false)
                             {
                                 Scrivi(_cls.GetMessage(_cls.MSG_ALREADYUPD), false);                            
-                                ChangeIcon(2);
+                                ChangeIcon(COSTANTI.ICON_OK);
                                 ShowBtnFinish(true);
                                 return;
                             }
                             
                             bTotalDone = true;
-                            ChangeIcon(3);
+                            ChangeIcon(COSTANTI.ICON_UPDATE);
                             
                             Scrivi(_cls.GetMessage(_cls.MSG_UPDATE_CLIENT), false);
                             // Verifica Sicronizzazione di tutti i path Client alla versione più recente
@@ -911,7 +911,7 @@ namespace Updater
                                                     {
                                                         Scrivi(_cls.GetMessage(_cls.MSG_ERR) + sMsg1, true);
                                                         Scrivi(_cls.GetMessage(_cls.MSG_ABORT), true);
-                                                        ChangeIcon(5);
+                                                        ChangeIcon(COSTANTI.ICON_ERR);
                                                         Restore();
                                                         return;
                                                     }
@@ -922,7 +922,7 @@ namespace Updater
                                         {
                                             Scrivi(_cls.GetMessage(_cls.MSG_ERR) + ex.Message, true);
                                             Scrivi(_cls.GetMessage(_cls.MSG_ABORT), true);
-                                            ChangeIcon(5);
+                                            ChangeIcon(COSTANTI.ICON_ERR);
                                             Restore();
                                             return;
                                         }
@@ -1028,7 +1028,7 @@ namespace Updater
                                             {
                                                 Scrivi(_cls.GetMessage(_cls.MSG_ERR) + sMsg1, true);
                                                 Scrivi(_cls.GetMessage(_cls.MSG_ABORT), true);
-                                                ChangeIcon(5);
+                                                ChangeIcon(COSTANTI.ICON_ERR);
                                                 Restore();
                                                 return;
                                             }
@@ -1049,9 +1049,9 @@ namespace Updater
                             if (sMsg1 != string.Empty)
                             {
                                 if (bUP )
-                                    ChangeIcon(2);
+                                    ChangeIcon(COSTANTI.ICON_OK);
                                 else
-                                    ChangeIcon(5);
+                                    ChangeIcon(COSTANTI.ICON_ERR);
                                 Scrivi((bUP ? "" : _cls.GetMessage(_cls.MSG_ERR)) + sMsg1, false);
                                 Scrivi(_cls.GetMessage(_cls.MSG_ABORT), true);
                             }
@@ -1068,12 +1068,12 @@ namespace Updater
                                     if (_sPathFileConfig[1] != string.Empty)                        
                                         System.IO.File.Copy(_sConfigApplication + "\\Configurazione.xml", _sPathFileConfig[1] + "\\Configurazione.xml", true);
                                 
-                                    ChangeIcon(2);                                  
+                                    ChangeIcon(COSTANTI.ICON_OK);                                  
                                 }
                                 catch(Exception  ex)
                                 {
                                     Scrivi(_cls.GetMessage(_cls.MSG_ERR) + ex.Message,false);
-                                    ChangeIcon(5);
+                                    ChangeIcon(COSTANTI.ICON_ERR);
                                 }
                             }
 
@@ -1086,13 +1086,13 @@ namespace Updater
                         }
                         else
                         {
-                            ChangeIcon(5);
+                            ChangeIcon(COSTANTI.ICON_ERR);
                             Scrivi(_cls.GetMessage(_cls.MSG_ABORT), true);
                         }
                     }
                     else
                     {
-                        ChangeIcon(5);
+                        ChangeIcon(COSTANTI.ICON_ERR);
                         Scrivi(_cls.GetMessage(_cls.MSG_NO_FIND), false);
                         Scrivi(_cls.GetMessage(_cls.MSG_ABORT), true);
                         this.ShowPath(true);
@@ -1119,7 +1119,7 @@ namespace Updater
                 Scrivi(_cls.GetMessage(_cls.MSG_RESTORE_EXE), false);
                 bOk = this.SystemRestore(_sPathMainApplication);
             }
-            ChangeIcon(5);
+            ChangeIcon(COSTANTI.ICON_ERR);
             return bOk;
         }
 
@@ -1360,7 +1360,7 @@ namespace Updater
             if (this.pnlLic.Visible == true)
                 this.pnlLic.Visible = false;
 
-            this.img.ImageIndex = 0;
+            this.img.ImageIndex = COSTANTI.ICON_START;
             bool bClose = false;
             Process[] pProcessList = Process.GetProcesses();
             for (int i = 0; i < pProcessList.Length; i++)
@@ -1384,7 +1384,7 @@ namespace Updater
                 this.btnCloseApp.Visible = true;
                 this.btnUpdate.Visible = false;
                 Scrivi(_cls.GetMessage(_cls.MSG_APPSTART), false);
-                ChangeIcon(5);
+                ChangeIcon(COSTANTI.ICON_ERR);
             }
         }
 
