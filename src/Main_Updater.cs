@@ -863,7 +863,6 @@ namespace Updater
                                     Scrivi(_cls.GetMessage(_cls.MSG_ALREADYUPD_DL), false);
                                 else
                                 {
-                                    // STEP 2
                                     Scrivi(_cls.GetMessage(_cls.MSG_SINCRO_CONT), false);
                                     // Import da xml cont per vedere le tabelle e colonne da eseguire
                                     // Contenuto
@@ -948,11 +947,10 @@ namespace Updater
                                 clsCheckCorrectLimits cLimits = new clsCheckCorrectLimits();
                                 cLimits.CheckLimits_rel20110701(_sConnectionString);
 
-                                // STEP 14 - cambiano le grandezze
+                                // cambiano le grandezze
                                 clsSpecificUpdate cSpecificUpdate = new clsSpecificUpdate();
                                 cSpecificUpdate.Update_20140920(_sConnectionString);
 
-                                // STEP 19
                                 if (!clsSincro.UpdateStrutturaLOG_Dispositivi(_sConnectionString))
                                 {
                                     Scrivi(_cls.GetMessage(_cls.MSG_ERR) + "I can't update LOG_Dispositivi table.", true);
@@ -963,16 +961,14 @@ namespace Updater
                                 #endregion
 
                                 sMsg1 = string.Empty;
-                                // STEP 2
                                 Scrivi(_cls.GetMessage(_cls.MSG_SINCRO_STR), false);
 
                                 #region    step allineamento faccio attach e detach del database e copio il file del database nuovo sulla cartella per fare il master
                                 Scrivi(_cls.GetMessage(_cls.MSG_ATT_DB), true);
-                                // STEP 1 - faccio l'attach fisico del database TELENET_MASTER                                                            
+                                // faccio l'attach fisico del database TELENET_MASTER                                                            
                                 // Devo lasciare su C perchè poi il campo MDF viene ridotto in lunghezza e diventa più corto con alltri path
 
-                                string sAppPath = Directory.GetCurrentDirectory();
-                                sAppPath = _sPathMainApplication;
+                                string sAppPath = _sPathMainApplication;
 
                                 if (System.IO.Directory.Exists(sAppPath + "DBUpdate")) System.IO.Directory.Delete(sAppPath + "DBUpdate", true);
                                 System.IO.Directory.CreateDirectory(sAppPath + "DBUpdate");
@@ -981,7 +977,7 @@ namespace Updater
                                 DirCopy(System.IO.Directory.GetCurrentDirectory() + "\\DB", sAppPath + "DBUpdate", false);
                                 HandleDBMaster_SQL(sAppPath + "DBUpdate", _sConfigApplication, "TELENET_MASTER", true);
 
-                                // STEP 4 -  Sincronizzo fisicamente
+                                // Sincronizzo fisicamente
                                 string sStrConn = _cfg.GetKey("ConnString", "NODO");
                                 string sSQLConnMaster = sStrConn.Replace("Initial Catalog=TELENET", "Initial Catalog=TELENET_MASTER");
 
@@ -1002,7 +998,6 @@ namespace Updater
                                     Scrivi(_cls.GetMessage(_cls.MSG_SINCRO_INDEX), false);
                                     clsSincro.RicostruisciIndici(sStrConn);
 
-                                    // STEP 5
                                     Scrivi(_cls.GetMessage(_cls.MSG_SINCRO_CONT), false);
 
                                     DataSet oDstCont = new DataSet();
@@ -1037,7 +1032,6 @@ namespace Updater
                                     #endregion
                                 }
 
-                                // STEP 13
                                 cSpecificUpdate.Update_20230901(sRelease, _sConnectionString);
 
                                 #endregion
