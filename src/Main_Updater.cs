@@ -181,16 +181,16 @@ namespace Updater
                 // Se non è un client devo fare la copia del database.
                 if (!bIsClient)
                 {
-                    SqlConnection oleConSql = new SqlConnection();
-                    oleConSql.ConnectionString = GetKeyConfig(sConfigPath, "Configurazione.xml", "NODO", "ConnString").Replace("Initial Catalog=TELENET;", "");
+                    SqlConnection oConSql = new SqlConnection();
+                    oConSql.ConnectionString = GetKeyConfig(sConfigPath, "Configurazione.xml", "NODO", "ConnString").Replace("Initial Catalog=TELENET;", "");
                     try
                     {
-                        oleConSql.Open();
+                        oConSql.Open();
                     }
                     catch (Exception ex)
                     {
                         Scrivi("DB Connection Error: SQL instance not found. Please verify that MSDE (or SQL Express) is installed and service is active or, if not, install them. Err.Message: " + ex.Message, true);
-                        oleConSql.Close();
+                        oConSql.Close();
                         return false;
                     }
 
@@ -217,8 +217,8 @@ namespace Updater
                         // Shriking Log 
                         try
                         {
-                            if (oleConSql.State != ConnectionState.Open) oleConSql.Open();
-                            SqlCommand oCmdSqlShriklog = new SqlCommand(@"ALTER DATABASE TELENET SET RECOVERY SIMPLE", oleConSql);
+                            if (oConSql.State != ConnectionState.Open) oConSql.Open();
+                            SqlCommand oCmdSqlShriklog = new SqlCommand(@"ALTER DATABASE TELENET SET RECOVERY SIMPLE", oConSql);
                             oCmdSqlShriklog.ExecuteNonQuery();
                         }
                         catch
@@ -227,8 +227,8 @@ namespace Updater
                         // effettua il Backup 
                         try
                         {
-                            if (oleConSql.State != ConnectionState.Open) oleConSql.Open();
-                            SqlCommand oCmdSqlBackup = new SqlCommand(@"BACKUP DATABASE TELENET TO DISK = @disk WITH INIT,SKIP", oleConSql);
+                            if (oConSql.State != ConnectionState.Open) oConSql.Open();
+                            SqlCommand oCmdSqlBackup = new SqlCommand(@"BACKUP DATABASE TELENET TO DISK = @disk WITH INIT,SKIP", oConSql);
                             oCmdSqlBackup.Parameters.AddWithValue("@disk", sCartellaBackup + "telenet.dat_bak");
                             oCmdSqlBackup.CommandTimeout = 0; // attende indefinitamente
                             oCmdSqlBackup.ExecuteNonQuery();
@@ -236,32 +236,32 @@ namespace Updater
                         catch (Exception ex)
                         {
                             Scrivi("DB Backup Error: backup database - " + ex.Message, false);
-                            oleConSql.Close();
+                            oConSql.Close();
                             return false;
                         }
 
                         // compatta il file di backup
                         try
                         {
-                            if (oleConSql.State != ConnectionState.Open) oleConSql.Open();
-                            if (oleConSql.State != ConnectionState.Open) oleConSql.Open();
-                            SqlCommand oCmdSqlBackup = new SqlCommand(@"DBCC SHRINKDATABASE(TELENET, TRUNCATEONLY)", oleConSql);
+                            if (oConSql.State != ConnectionState.Open) oConSql.Open();
+                            if (oConSql.State != ConnectionState.Open) oConSql.Open();
+                            SqlCommand oCmdSqlBackup = new SqlCommand(@"DBCC SHRINKDATABASE(TELENET, TRUNCATEONLY)", oConSql);
                             oCmdSqlBackup.ExecuteNonQuery();
                         }
                         catch (Exception ex)
                         {
                             Scrivi("DB Backup Error: compact backup - " + ex.Message, false);
-                            oleConSql.Close();
+                            oConSql.Close();
                             return false;
                         }
                     }
                     catch (Exception ex)
                     {
                         Scrivi("DB Backup Error: " + ex.Message, false);
-                        oleConSql.Close();
+                        oConSql.Close();
                         return false;
                     }
-                    oleConSql.Close();
+                    oConSql.Close();
                 }
             }
             else
@@ -404,17 +404,17 @@ namespace Updater
         {
             try
             {
-              SqlConnection oleConSql = new SqlConnection();
-              oleConSql.ConnectionString = GetKeyConfig(sConfigPath, "Configurazione.xml", "NODO", "ConnString").Replace("Initial Catalog=TELENET;", "");
+              SqlConnection oConSql = new SqlConnection();
+              oConSql.ConnectionString = GetKeyConfig(sConfigPath, "Configurazione.xml", "NODO", "ConnString").Replace("Initial Catalog=TELENET;", "");
 
               try
               {
-                  oleConSql.Open();
+                  oConSql.Open();
               }
               catch (Exception ex)
               {
                   Scrivi("DB Connection Error: SQL instance not found. Please verify that MSDE (or SQL Express) is installed and service is active or, if not, install them. Err.Message: " + ex.Message, true);                    
-                  oleConSql.Close();
+                  oConSql.Close();
                   return false;
               }
 
@@ -426,7 +426,7 @@ namespace Updater
                         string sMDF = sPath + "\\" + sDBName + ".mdf";
                         string sLDF = sPath + "\\" + sDBName + ".ldf";
                         
-                        oCmdSql = new SqlCommand(@"EXEC sp_attach_db @dbname = @dbname, @filename1 = @filename1, @filename2 = @filename2", oleConSql);
+                        oCmdSql = new SqlCommand(@"EXEC sp_attach_db @dbname = @dbname, @filename1 = @filename1, @filename2 = @filename2", oConSql);
                         oCmdSql.Parameters.AddWithValue("@dbname", sDBName);
                         oCmdSql.Parameters.AddWithValue("@filename1", sMDF);
                         oCmdSql.Parameters.AddWithValue("@filename2", sLDF);
@@ -435,20 +435,20 @@ namespace Updater
                     {
                         //Kill processes
                         DataTable dtKillProcesses = new DataTable();
-                        SqlDataAdapter daProcess = new SqlDataAdapter("SELECT spid FROM master..sysprocesses pr INNER JOIN master..sysdatabases db ON pr.dbid = db.dbid WHERE db.name = @dbname", oleConSql);
+                        SqlDataAdapter daProcess = new SqlDataAdapter("SELECT spid FROM master..sysprocesses pr INNER JOIN master..sysdatabases db ON pr.dbid = db.dbid WHERE db.name = @dbname", oConSql);
                         daProcess.SelectCommand.Parameters.AddWithValue("@dbname", sDBName);
                         daProcess.Fill(dtKillProcesses);
                         foreach (DataRow dr in dtKillProcesses.Rows)
                         {
                             try
                             {
-                                oCmdSql = new SqlCommand(@"KILL " + dr[0].ToString() + @";", oleConSql);
+                                oCmdSql = new SqlCommand(@"KILL " + dr[0].ToString() + @";", oConSql);
                                 oCmdSql.ExecuteNonQuery();
                             }
                             catch { }
                         }
                         
-                        oCmdSql = new SqlCommand(@"EXEC master..sp_detach_db @dbname = @dbname,  @skipchecks = 'true' ", oleConSql);
+                        oCmdSql = new SqlCommand(@"EXEC master..sp_detach_db @dbname = @dbname,  @skipchecks = 'true' ", oConSql);
                         oCmdSql.Parameters.AddWithValue("@dbname", sDBName);
                     }
 
@@ -457,16 +457,16 @@ namespace Updater
                 catch (SqlException ex) 
                 {
                     Scrivi("DB Error: " + ex.Message, true);
-                    oleConSql.Close();
+                    oConSql.Close();
                     return false;
                 } catch ( Exception ex ) {
                     Scrivi("DB Error: " + ex.Message, true);
-                    oleConSql.Close();
+                    oConSql.Close();
                     return false;
                 }
                 finally
                 {
-                    oleConSql.Close();
+                    oConSql.Close();
                 }
 
                 return true;            
@@ -698,8 +698,8 @@ namespace Updater
                     {
                         // recupero la parte di sPathMain dopo i :
                         string sTmp = @":\";
-                        int pp = _sPathMainApplication.IndexOf(sTmp);
-                        sVirtStore += @"\VirtualStore" + _sPathMainApplication.Substring(pp + sTmp.Length - 1);
+                        int iPos = _sPathMainApplication.IndexOf(sTmp);
+                        sVirtStore += @"\VirtualStore" + _sPathMainApplication.Substring(iPos + sTmp.Length - 1);
                         if (Directory.Exists(sVirtStore))
                         {
                             if (sWriteConn == string.Empty)
@@ -1546,7 +1546,7 @@ namespace Updater
         private bool SystemRestoreSQL(string sPath, string sConfig)
         {            
             bool bOk = false;
-            SqlConnection oleConSql = new SqlConnection();
+            SqlConnection oConSql = new SqlConnection();
             try
             {
                 string sCartellaBackup = sPath + @"SYS_BACKUP\DB_BACKUP\";                
@@ -1565,21 +1565,21 @@ namespace Updater
                     sec.AddAccessRule(accessRule);
                         dir1.SetAccessControl(sec);
 
-                    oleConSql.ConnectionString = GetKeyConfig(sConfig, "Configurazione.xml", "NODO", "ConnString").Replace("Initial Catalog=TELENET;", "");
+                    oConSql.ConnectionString = GetKeyConfig(sConfig, "Configurazione.xml", "NODO", "ConnString").Replace("Initial Catalog=TELENET;", "");
 
                     try
                     {
-                        oleConSql.Open();
+                        oConSql.Open();
                     }
                     catch (Exception ex)
                     {
                         Scrivi("DB Connection Error: SQL instance not found. Please verify that MSDE (or SQL Express) is installed and service is active or, if not, install them. Err.Message: " + ex.Message, true);
-                        oleConSql.Close();
+                        oConSql.Close();
                         return false;
                     }
 
 
-                    SqlDataAdapter daDbVersion = new SqlDataAdapter("SELECT @@version AS Version;", oleConSql);
+                    SqlDataAdapter daDbVersion = new SqlDataAdapter("SELECT @@version AS Version;", oConSql);
                     DataTable dtVersion = new DataTable();
                     daDbVersion.Fill(dtVersion);
                     if (dtVersion.Rows.Count > 0)
@@ -1595,13 +1595,13 @@ namespace Updater
                     {
                         //Kill processes
                         DataTable dtKillProcesses = new DataTable();
-                        SqlDataAdapter daProcess = new SqlDataAdapter("SELECT spid FROM master..sysprocesses pr INNER JOIN master..sysdatabases db ON pr.dbid = db.dbid WHERE db.name = 'TELENET'", oleConSql);
+                        SqlDataAdapter daProcess = new SqlDataAdapter("SELECT spid FROM master..sysprocesses pr INNER JOIN master..sysdatabases db ON pr.dbid = db.dbid WHERE db.name = 'TELENET'", oConSql);
                         daProcess.Fill(dtKillProcesses);
                         foreach (DataRow dr in dtKillProcesses.Rows)
                         {
                             try
                             {
-                                SqlCommand oCmdSqlKill = new SqlCommand(@"KILL " + dr[0].ToString() + @";", oleConSql);
+                                SqlCommand oCmdSqlKill = new SqlCommand(@"KILL " + dr[0].ToString() + @";", oConSql);
                                 oCmdSqlKill.ExecuteNonQuery();
                             }
                             catch { }
@@ -1609,14 +1609,14 @@ namespace Updater
                         
                         if (iVersion >= 9)
                         {
-                            SqlCommand oCmdSqlKILL = new SqlCommand(@"KILL QUERY NOTIFICATION SUBSCRIPTION ALL ;", oleConSql);
+                            SqlCommand oCmdSqlKILL = new SqlCommand(@"KILL QUERY NOTIFICATION SUBSCRIPTION ALL ;", oConSql);
                             oCmdSqlKILL.CommandTimeout = 0;
                             oCmdSqlKILL.ExecuteNonQuery();
                         }
 
                         try
                         {
-                            SqlCommand oCmdSqlDetach = new SqlCommand("EXEC sp_detach_db @dbname = N'TELENET',  @skipchecks = 'true' ", oleConSql);
+                            SqlCommand oCmdSqlDetach = new SqlCommand("EXEC sp_detach_db @dbname = N'TELENET',  @skipchecks = 'true' ", oConSql);
                             oCmdSqlDetach.CommandTimeout = 0;
                             oCmdSqlDetach.ExecuteNonQuery();
                         }
@@ -1642,23 +1642,23 @@ namespace Updater
                             Scrivi("UnauthorizedAccessException: " + UAEx.Message, true);
                         }
 
-                        oleConSql.Close();
+                        oConSql.Close();
                     }
                     catch (Exception ex)
                     {
                         Scrivi("DB Restore Error 1: " + ex.Message + "!", true);
                     }
 
-                    oleConSql.ConnectionString = GetKeyConfig(sConfig, "Configurazione.xml", "NODO", "ConnString").Replace("Initial Catalog=TELENET;", "Initial Catalog=master;");
+                    oConSql.ConnectionString = GetKeyConfig(sConfig, "Configurazione.xml", "NODO", "ConnString").Replace("Initial Catalog=TELENET;", "Initial Catalog=master;");
 
                     try
                     {
-                        oleConSql.Open();
+                        oConSql.Open();
                     }
                     catch (Exception ex)
                     {
                         Scrivi("DB Connection Error: SQL instance not found. Please verify that MSDE (or SQL Express) is installed and service is active or, if not, install them. Err.Message: " + ex.Message, true);
-                        oleConSql.Close();
+                        oConSql.Close();
                         return false;
                     }
 
@@ -1669,14 +1669,14 @@ namespace Updater
                             string sCartellaDatiSql = sCartellaDati.Replace("'", "''");
                             SqlCommand oSqlDb = new SqlCommand(@"CREATE DATABASE TELENET" +
                                 @" ON ( NAME = TELENET_Data, FILENAME = '" + sCartellaDatiSql + "TELENET.mdf" + "', SIZE = 5)" +
-                                @" LOG ON ( NAME = TELENET_log, FILENAME = '" + sCartellaDatiSql + "TELENET.ldf" + "', SIZE = 5MB)", oleConSql);
+                                @" LOG ON ( NAME = TELENET_log, FILENAME = '" + sCartellaDatiSql + "TELENET.ldf" + "', SIZE = 5MB)", oConSql);
                             oSqlDb.ExecuteNonQuery();
                         }
 
                         // Restore
                         try
                         {
-                            SqlCommand oSqlDb = new SqlCommand(@"RESTORE DATABASE TELENET FROM DISK = @disk WITH REPLACE", oleConSql);
+                            SqlCommand oSqlDb = new SqlCommand(@"RESTORE DATABASE TELENET FROM DISK = @disk WITH REPLACE", oConSql);
                             oSqlDb.Parameters.AddWithValue("@disk", sCartellaBackup + "telenet.dat_bak");
                             oSqlDb.CommandTimeout = 0;
                             oSqlDb.ExecuteNonQuery();
@@ -1684,22 +1684,22 @@ namespace Updater
                         catch (Exception ex)
                         {
                             Scrivi("DB Restore Error 4: " + ex.Message, true);
-                            oleConSql.Close();
+                            oConSql.Close();
                             return false;
                         }
 
                         // Shriking Log 
-                        SqlCommand oCmdSqlBackup = new SqlCommand(@"ALTER DATABASE TELENET SET RECOVERY SIMPLE", oleConSql);
+                        SqlCommand oCmdSqlBackup = new SqlCommand(@"ALTER DATABASE TELENET SET RECOVERY SIMPLE", oConSql);
                         oCmdSqlBackup.ExecuteNonQuery();
 
-                        oleConSql.Close();
+                        oConSql.Close();
 
                         bOk = true;
                     }
                     catch (Exception ex)
                     {
                         Scrivi("DB Restore Error 2: " + ex.Message + "!", true);
-                        oleConSql.Close();
+                        oConSql.Close();
                         return false;
                     }
 
@@ -1716,18 +1716,18 @@ namespace Updater
                 else
                 {
                     Scrivi("DB Restore Error: backup database '" + sCartellaBackup + "' don't exist!", true);
-                    oleConSql.Close();
+                    oConSql.Close();
                     return false;
                 }
             }
             catch (Exception ex)
             {
                 Scrivi("DB Restore Error 3: " + ex.Message, true);
-                oleConSql.Close();
+                oConSql.Close();
                 return false;
             }
 
-            oleConSql.Close();
+            oConSql.Close();
             Scrivi("DB Restored!", true);
             return bOk;
         }
@@ -1760,10 +1760,10 @@ namespace Updater
         /// <summary>   Esegue un comando SQL per generare un'eccezione . </summary>
         private void GeneraSQLException()
         {
-            SqlConnection oleConSql = new SqlConnection(_sConnStringERRException);
-            oleConSql.Open();
+            SqlConnection oConSql = new SqlConnection(_sConnStringERRException);
+            oConSql.Open();
 
-            SqlCommand oCmdSql = new SqlCommand("raiserror('TEST: Manual SQL exception', 16, 1)", oleConSql);
+            SqlCommand oCmdSql = new SqlCommand("raiserror('TEST: Manual SQL exception', 16, 1)", oConSql);
             oCmdSql.ExecuteNonQuery();
         }
 
@@ -1810,28 +1810,28 @@ namespace Updater
             bool bOk = false;
             try
             {
-              SqlConnection oleConSql = new SqlConnection();
-              oleConSql.ConnectionString = GetKeyConfig(sConfigPath, "Configurazione.xml", "NODO", "ConnString").Replace("Initial Catalog=TELENET;", "");
+              SqlConnection oConSql = new SqlConnection();
+              oConSql.ConnectionString = GetKeyConfig(sConfigPath, "Configurazione.xml", "NODO", "ConnString").Replace("Initial Catalog=TELENET;", "");
 
               try
               {
-                  oleConSql.Open();
+                  oConSql.Open();
               }
               catch (Exception ex)
               {
                   Scrivi("DB Connection Error: SQL instance not found. Please verify that MSDE (or SQL Express) is installed and service is active or, if not, install them. Err.Message: " + ex.Message, true);
-                  oleConSql.Close();
+                  oConSql.Close();
                   return false;
               }
 
               SqlDataAdapter daServer;
               DataTable dtServer;
 
-                if (oleConSql.State != ConnectionState.Open) oleConSql.Open();
-                daServer = new SqlDataAdapter("SELECT SERVERPROPERTY('MachineName');", oleConSql);
+                if (oConSql.State != ConnectionState.Open) oConSql.Open();
+                daServer = new SqlDataAdapter("SELECT SERVERPROPERTY('MachineName');", oConSql);
                 dtServer = new DataTable();
                 daServer.Fill(dtServer);
-                oleConSql.Close();
+                oConSql.Close();
 
                 bOk = System.Environment.MachineName.ToUpper() != dtServer.Rows[0][0].ToString().ToUpper();
             }
