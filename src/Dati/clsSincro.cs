@@ -242,23 +242,21 @@ namespace Updater.Dati
                         WTDataAdapter odaSlaveDBRel = new WTDataAdapter(cmdDBRelTable, oConnSlave);
                         WTDataAdapter odaMasterDBRel = new WTDataAdapter(cmdDBRelTable, oConnMaster);
 
-                        DataTable tblMaster = new DataTable();
                         DataTable tblSlave = new DataTable();
+                        DataTable tblMaster = new DataTable();
 
-                        // The adapter over the slave fills tblMaster and the adapter over the
-                        // master fills tblSlave. The identifiers below follow the adapters, not
-                        // the table names: IdSlave is the slave's release and IdMaster the
-                        // master's.
-                        odaSlaveDBRel.Fill(tblMaster);
-                        odaMasterDBRel.Fill(tblSlave);
+                        // Each adapter fills the table of its own side: IdSlave is the slave's
+                        // release and IdMaster the master's.
+                        odaSlaveDBRel.Fill(tblSlave);
+                        odaMasterDBRel.Fill(tblMaster);
 
                         odaMasterDBRel.Dispose();
                         odaSlaveDBRel.Dispose();
 
-                        if (tblMaster.Rows.Count == 1 && tblSlave.Rows.Count == 1)
+                        if (tblSlave.Rows.Count == 1 && tblMaster.Rows.Count == 1)
                         {
-                            string IdSlave = tblMaster.Rows[0][0].ToString();
-                            string IdMaster = tblSlave.Rows[0][0].ToString();
+                            string IdSlave = tblSlave.Rows[0][0].ToString();
+                            string IdMaster = tblMaster.Rows[0][0].ToString();
 
                             // Identical text means nothing to do. The method returns before any
                             // catalog is read, and no log file is written.
@@ -980,27 +978,27 @@ namespace Updater.Dati
 
                 else if (tipo == DBTipo.Access)
                 {
-                    // The same release check as in the SQL Server branch, with the same
-                    // adapter-to-table naming, so IdSlave again holds the slave's value.
+                    // The same release check as in the SQL Server branch, so IdSlave again
+                    // holds the slave's value.
                     if (sTABLENAME_DBRel != String.Empty)
                     {
                         string cmdDBRelTable = "SELECT * FROM " + sTABLENAME_DBRel;
                         WTDataAdapter odaSlaveDBRel = new WTDataAdapter(cmdDBRelTable, oConnSlave);
                         WTDataAdapter odaMasterDBRel = new WTDataAdapter(cmdDBRelTable, oConnMaster);
 
-                        DataTable tblMaster = new DataTable();
                         DataTable tblSlave = new DataTable();
+                        DataTable tblMaster = new DataTable();
 
-                        odaSlaveDBRel.Fill(tblMaster);
-                        odaMasterDBRel.Fill(tblSlave);
+                        odaSlaveDBRel.Fill(tblSlave);
+                        odaMasterDBRel.Fill(tblMaster);
 
                         odaMasterDBRel.Dispose();
                         odaSlaveDBRel.Dispose();
 
-                        if (tblMaster.Rows.Count == 1 && tblSlave.Rows.Count == 1)
+                        if (tblSlave.Rows.Count == 1 && tblMaster.Rows.Count == 1)
                         {
-                            string IdSlave = tblMaster.Rows[0][0].ToString();
-                            string IdMaster = tblSlave.Rows[0][0].ToString();
+                            string IdSlave = tblSlave.Rows[0][0].ToString();
+                            string IdMaster = tblMaster.Rows[0][0].ToString();
 
                             if (IdMaster == IdSlave)
                             {
