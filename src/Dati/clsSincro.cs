@@ -183,7 +183,7 @@ namespace Updater.Dati
             // Accumulates the log text written at the end: the detected server version, notes on
             // missing tables, each generated column script, and every executed statement together
             // with its error, if any.
-            string tableCommand = string.Empty;
+            string logText = string.Empty;
 
             // Turns false only in the execution loop or in the outer catch. Once false, it stops
             // the execution loop and becomes the return value.
@@ -220,17 +220,17 @@ namespace Updater.Dati
                     odaSQLVersione.Fill(tblSQLVersione);
                     if (tblSQLVersione.Rows.Count > 0)
                     {
-                        string cmdSQLVersione = tblSQLVersione.Rows[0][0].ToString();
-                        int pos1 = cmdSQLVersione.IndexOf(" - ");
-                        int pos2 = cmdSQLVersione.IndexOf(".", pos1 + 3);
+                        string sVersioneSQL = tblSQLVersione.Rows[0][0].ToString();
+                        int pos1 = sVersioneSQL.IndexOf(" - ");
+                        int pos2 = sVersioneSQL.IndexOf(".", pos1 + 3);
 
-                        int nVS = int.Parse(cmdSQLVersione.Substring(pos1 + 3, pos2 - (pos1 + 3)).Trim());
+                        int nVS = int.Parse(sVersioneSQL.Substring(pos1 + 3, pos2 - (pos1 + 3)).Trim());
                         if (nVS < 9)
                             iVersioneSQL = 8;
 
                         // The log line labels 8 as the older server and any other major as the
                         // newer family.
-                        tableCommand += string.Format("******** VERSIONE: {0} \n\r", nVS == 8 ? "SQL 2000" : "SQL 2005 o superiore");
+                        logText += string.Format("******** VERSIONE: {0} \n\r", nVS == 8 ? "SQL 2000" : "SQL 2005 o superiore");
                     }
 
                     // The release table must hold exactly one row on each side. Its first column
@@ -342,7 +342,7 @@ namespace Updater.Dati
                     string sTableQuery = String.Empty;
                     // Lists the user tables of each side with their object ids. Inside this branch
                     // the condition always holds, because tipo is MSSQL here.
-                    if (tipo != 0 && tipo == DBTipo.MSSQL)
+                    if (tipo != DBTipo.Access && tipo == DBTipo.MSSQL)
                         sTableQuery = "select id, Name from sysobjects where xType='U'";
 
 
@@ -794,7 +794,7 @@ namespace Updater.Dati
                             {
                                 // The table exists only on the master, so one CREATE TABLE batch
                                 // is built from the master's columns and indexes.
-                                tableCommand += String.Format("******** TABELLA {0} non c'è \n\r", kTable);
+                                logText += String.Format("******** TABELLA {0} non c'è \n\r", kTable);
                                 // indexAdd collects the primary key clause that goes inside CREATE
                                 // TABLE. indexCreate collects the CREATE INDEX statements placed
                                 // after the closing parenthesis in the same batch.
@@ -879,7 +879,7 @@ namespace Updater.Dati
                                 bool bUseLen = false;
                                 // Counts every catalog row, including the sysname rows skipped
                                 // below.
-                                tableCommand += String.Format(" nr colonne: {0}  \n\r", MasterCols.Rows.Count.ToString());
+                                logText += String.Format(" nr colonne: {0}  \n\r", MasterCols.Rows.Count.ToString());
 
                                 foreach (DataRow rCols in MasterCols.Rows)
                                 {
@@ -908,7 +908,7 @@ namespace Updater.Dati
                                         // Every column ends with a comma; the primary key clause
                                         // or the closing parenthesis follows it.
                                         tableCommandCreate = tableCommandCreate + sColCreate + ", \n";
-                                        tableCommand += String.Format(" script colonna: {0}  \n\r", sColCreate);
+                                        logText += String.Format(" script colonna: {0}  \n\r", sColCreate);
 
                                     }
                                 }
@@ -945,7 +945,7 @@ namespace Updater.Dati
                                 {
                                     // Each statement is logged before it runs, so a failing
                                     // statement appears in the log followed by its error.
-                                    tableCommand += String.Format("**** SCRIPT **** \n {0} \n", cmdSQL[i]);
+                                    logText += String.Format("**** SCRIPT **** \n {0} \n", cmdSQL[i]);
                                     cmdSlave.ExecuteNonQuery();
 
 
@@ -955,7 +955,7 @@ namespace Updater.Dati
                                     _ret = false;
                                     sMsgCode = ex.Message;
 
-                                    tableCommand += String.Format("**** ERROR **** \n {0}", ex.Message);
+                                    logText += String.Format("**** ERROR **** \n {0}", ex.Message);
 
                                 }
                             }
@@ -968,8 +968,8 @@ namespace Updater.Dati
                     // Shrinks the slave database (0, the current one) with TRUNCATEONLY once the
                     // queue is done, even when a statement failed. An error here propagates to the
                     // outer catch and turns the result false.
-                    WTCommand cmdLogDisp = new WTCommand(@"DBCC SHRINKDATABASE(0, TRUNCATEONLY)", oConnSlave);
-                    cmdLogDisp.ExecuteNonQuery();
+                    WTCommand cmdShrink = new WTCommand(@"DBCC SHRINKDATABASE(0, TRUNCATEONLY)", oConnSlave);
+                    cmdShrink.ExecuteNonQuery();
 
                     #endregion
 
@@ -1298,7 +1298,7 @@ namespace Updater.Dati
                                 // The table exists only on the master. CREATE TABLE is built with
                                 // the primary key inline, and each other index is queued
                                 // separately.
-                                tableCommand += String.Format("******** TABELLA {0} non c'è \n\r", kTable);
+                                logText += String.Format("******** TABELLA {0} non c'è \n\r", kTable);
                                 string indexAdd = String.Empty;
                                 string indexCreate = String.Empty;
                                 // Holds every non-key CREATE INDEX. Each is queued as its own
@@ -1381,7 +1381,7 @@ namespace Updater.Dati
                                 tableCommandCreate = tableCommandCreate + "CREATE TABLE [" + kTable +
                                                             "] (\n";
 
-                                tableCommand += String.Format(" nr colonne: {0}  \n\r", MasterCols.Rows.Count.ToString());
+                                logText += String.Format(" nr colonne: {0}  \n\r", MasterCols.Rows.Count.ToString());
 
                                 foreach (DataRow rCols in MasterCols.Rows)
                                 {
@@ -1403,7 +1403,7 @@ namespace Updater.Dati
                                                   + sNull;
 
                                     tableCommandCreate = tableCommandCreate + sColCreate + ", \n";
-                                    tableCommand += String.Format(" script colonna: {0}  \n\r", sColCreate);
+                                    logText += String.Format(" script colonna: {0}  \n\r", sColCreate);
 
                                 }
 
@@ -1433,14 +1433,14 @@ namespace Updater.Dati
                                 // Access statements are logged as "to execute" and then marked OK
                                 // just before they run. A failure therefore shows OK followed by
                                 // an ERROR entry.
-                                tableCommand += String.Format("**** SCRIPT to execute **** \n {0}", cmdSQL[i]);
+                                logText += String.Format("**** SCRIPT to execute **** \n {0}", cmdSQL[i]);
                                 if (oConnSlave.State != ConnectionState.Open)
                                     oConnSlave.Open();
 
                                 WTCommand cmdSlave = new WTCommand(cmdSQL[i], oConnSlave);
                                 try
                                 {
-                                    tableCommand += String.Format("**** SCRIPT OK **** \n ");
+                                    logText += String.Format("**** SCRIPT OK **** \n ");
                                     cmdSlave.ExecuteNonQuery();
 
                                 }
@@ -1449,7 +1449,7 @@ namespace Updater.Dati
                                     _ret = false;
                                     sMsgCode = ex.Message;
 
-                                    tableCommand += String.Format("**** ERROR **** \n {0}", ex.Message);
+                                    logText += String.Format("**** ERROR **** \n {0}", ex.Message);
 
                                 }
                             }
@@ -1504,7 +1504,7 @@ namespace Updater.Dati
                 // block above has released it.
                 StreamWriter writer = File.AppendText(log_path + @"\logSQL.txt");
 
-                writer.WriteLine(tableCommand);
+                writer.WriteLine(logText);
 
                 // Update the underlying file.
                 writer.Flush();
@@ -1583,9 +1583,9 @@ namespace Updater.Dati
                     string alterCommand = String.Empty;
                     try
                     {
-                        WTConnection odr = new WTConnection(sConn);
-                        if (odr.State != ConnectionState.Open)
-                            odr.Open();
+                        WTConnection oConn = new WTConnection(sConn);
+                        if (oConn.State != ConnectionState.Open)
+                            oConn.Open();
 
                         // The first transaction only sets session options, which persist on the
                         // connection; the second transaction holds the DDL.
@@ -1605,14 +1605,14 @@ namespace Updater.Dati
                         alterCommand += "    DROP CONSTRAINT DF_LOG_DISPOSITIVI_DATA \n\r ";
                         alterCommand += "COMMIT \n\r ";
 
-                        WTCommand alterDT = new WTCommand(alterCommand, odr);
+                        WTCommand alterDT = new WTCommand(alterCommand, oConn);
                         // A timeout of 0 removes the command time limit, so long operations on
                         // large tables are not cut off.
                         alterDT.sqlCommand.CommandTimeout = 0;
 
                         alterDT.ExecuteNonQuery();
 
-                        odr.Close();
+                        oConn.Close();
                     }
                     catch (Exception exc)
                     {
@@ -1627,9 +1627,9 @@ namespace Updater.Dati
                     {
                         // NR is added as nullable because existing rows have no value for it yet;
                         // the next step fills it.
-                        WTConnection odr = new WTConnection(sConn);
-                        if (odr.State != ConnectionState.Open)
-                            odr.Open();
+                        WTConnection oConn = new WTConnection(sConn);
+                        if (oConn.State != ConnectionState.Open)
+                            oConn.Open();
 
                         // crea la nuova colonna NR
                         alterCommand = "BEGIN TRANSACTION \n\r ";
@@ -1646,9 +1646,9 @@ namespace Updater.Dati
                         alterCommand += "NR int NULL \n\r ";
                         alterCommand += "COMMIT \n\r ";
 
-                        WTCommand alterDT = new WTCommand(alterCommand, odr);
+                        WTCommand alterDT = new WTCommand(alterCommand, oConn);
                         alterDT.ExecuteNonQuery();
-                        odr.Close();
+                        oConn.Close();
                     }
                     catch (Exception exc)
                     {
@@ -1659,20 +1659,20 @@ namespace Updater.Dati
                     #region AddUpdate
                     try
                     {
-                        WTConnection odr = new WTConnection(sConn);
-                        if (odr.State != ConnectionState.Open)
-                            odr.Open();
+                        WTConnection oConn = new WTConnection(sConn);
+                        if (oConn.State != ConnectionState.Open)
+                            oConn.Open();
 
                         // Every row gets NR = 0, so the copy into the rebuilt table, where NR is
                         // NOT NULL, does not fail on nulls.
                         alterCommand = "UPDATE [LOG_DISPOSITIVI] SET [NR] = 0";
 
-                        WTCommand alterDT = new WTCommand(alterCommand, odr);
+                        WTCommand alterDT = new WTCommand(alterCommand, oConn);
                         alterDT.sqlCommand.CommandTimeout = 0;
 
                         alterDT.ExecuteNonQuery();
 
-                        odr.Close();
+                        oConn.Close();
                     }
                     catch (Exception exc)
                     {
@@ -1683,9 +1683,9 @@ namespace Updater.Dati
                     #region AddConstraint
                     try
                     {
-                        WTConnection odr = new WTConnection(sConn);
-                        if (odr.State != ConnectionState.Open)
-                            odr.Open();
+                        WTConnection oConn = new WTConnection(sConn);
+                        if (oConn.State != ConnectionState.Open)
+                            oConn.Open();
 
                         // Rebuilds the table. It creates Tmp_LOG_DISPOSITIVI with NR NOT NULL and
                         // defaults for DATA and NR, copies every row under an exclusive table
@@ -1725,7 +1725,7 @@ namespace Updater.Dati
                         alterCommand += "EXECUTE sp_rename N'Tmp_LOG_DISPOSITIVI', N'LOG_DISPOSITIVI', 'OBJECT'  \n\r ";
                         alterCommand += "COMMIT \n\r ";
 
-                        WTCommand alterDT = new WTCommand(alterCommand, odr);
+                        WTCommand alterDT = new WTCommand(alterCommand, oConn);
                         alterDT.sqlCommand.CommandTimeout = 0;
 
                         alterDT.ExecuteNonQuery();
@@ -1780,10 +1780,10 @@ namespace Updater.Dati
                             alterCommand += "	) ON [PRIMARY]  \n\r ";
                             alterCommand += "COMMIT  \n\r ";
                         }
-                        alterDT = new WTCommand(alterCommand, odr);
+                        alterDT = new WTCommand(alterCommand, oConn);
                         alterDT.sqlCommand.CommandTimeout = 0;
                         alterDT.ExecuteNonQuery();
-                        odr.Close();
+                        oConn.Close();
                     }
                     catch (Exception exc)
                     {
@@ -1795,23 +1795,23 @@ namespace Updater.Dati
                 {
  
                     #region AddUpdate
-                    string sCommnadName = string.Empty;
+                    string alterCommand = string.Empty;
                     try
                     {
-                        WTConnection odr = new WTConnection(sConn);
-                        if (odr.State != ConnectionState.Open)
-                            odr.Open();
+                        WTConnection oConn = new WTConnection(sConn);
+                        if (oConn.State != ConnectionState.Open)
+                            oConn.Open();
 
                         // NR is reset to 0 on every row, which overwrites any values the column
                         // already held.
-                        sCommnadName = "UPDATE [LOG_DISPOSITIVI] SET [NR] = 0";
+                        alterCommand = "UPDATE [LOG_DISPOSITIVI] SET [NR] = 0";
 
-                        WTCommand alterDT = new WTCommand(sCommnadName, odr);
+                        WTCommand alterDT = new WTCommand(alterCommand, oConn);
                         alterDT.sqlCommand.CommandTimeout = 0;
 
                         alterDT.ExecuteNonQuery();
 
-                        odr.Close();
+                        oConn.Close();
                     }
                     catch (Exception exc)
                     {
@@ -1822,51 +1822,51 @@ namespace Updater.Dati
                     #region AddConstraint
                     try
                     {
-                        WTConnection odr = new WTConnection(sConn);
-                        if (odr.State != ConnectionState.Open)
-                            odr.Open();
+                        WTConnection oConn = new WTConnection(sConn);
+                        if (oConn.State != ConnectionState.Open)
+                            oConn.Open();
 
                         // This rebuild drops both the DATA and the NR defaults before creating the
                         // copy, so the batch expects both constraints to exist under these names.
-                        sCommnadName = "BEGIN TRANSACTION \n\r ";
-                        sCommnadName += "SET QUOTED_IDENTIFIER ON \n\r ";
-                        sCommnadName += "SET ARITHABORT ON \n\r ";
-                        sCommnadName += "SET NUMERIC_ROUNDABORT OFF \n\r ";
-                        sCommnadName += "SET CONCAT_NULL_YIELDS_NULL ON \n\r ";
-                        sCommnadName += "SET ANSI_NULLS ON \n\r ";
-                        sCommnadName += "SET ANSI_PADDING ON \n\r ";
-                        sCommnadName += "SET ANSI_WARNINGS ON \n\r ";
-                        sCommnadName += "COMMIT \n\r ";
-                        sCommnadName += "BEGIN TRANSACTION \n\r ";
-                        sCommnadName += "ALTER TABLE LOG_DISPOSITIVI \n\r ";
-                        sCommnadName += "   DROP CONSTRAINT DF_LOG_DISPOSITIVI_DATA \n\r ";
-                        sCommnadName += "ALTER TABLE LOG_DISPOSITIVI \n\r ";
-                        sCommnadName += "	DROP CONSTRAINT DF_LOG_DISPOSITIVI_NR \n\r ";
-                        sCommnadName += "CREATE TABLE Tmp_LOG_DISPOSITIVI \n\r ";
-                        sCommnadName += "    ( \n\r ";
-                        sCommnadName += "    IDDISPOSITIVO uniqueidentifier NOT NULL, \n\r ";
-                        sCommnadName += "    DATA datetime NOT NULL, \n\r ";
-                        sCommnadName += "    IDMODULO uniqueidentifier NOT NULL, \n\r ";
-                        sCommnadName += "    IDNODO uniqueidentifier NOT NULL, \n\r ";
-                        sCommnadName += "    PORTA varchar(10) NOT NULL, \n\r ";
-                        sCommnadName += "    INDIRIZZO_NR int NOT NULL, \n\r ";
-                        sCommnadName += "    DESCRI varchar(500) NULL, \n\r ";
-                        sCommnadName += "    STATO varchar(10) NULL, \n\r ";
-                        sCommnadName += "    MAILSEND bit NULL, \n\r ";
-                        sCommnadName += "    NR int NOT NULL \n\r ";
-                        sCommnadName += "    )  ON [PRIMARY] \n\r ";
-                        sCommnadName += "ALTER TABLE Tmp_LOG_DISPOSITIVI ADD CONSTRAINT \n\r ";
-                        sCommnadName += "    DF_LOG_DISPOSITIVI_DATA DEFAULT (getdate()) FOR DATA \n\r ";
-                        sCommnadName += "ALTER TABLE Tmp_LOG_DISPOSITIVI ADD CONSTRAINT \n\r ";
-                        sCommnadName += "    DF_LOG_DISPOSITIVI_NR DEFAULT ((0)) FOR NR \n\r ";
-                        sCommnadName += "IF EXISTS(SELECT * FROM LOG_DISPOSITIVI) \n\r ";
-                        sCommnadName += "     EXEC('INSERT INTO Tmp_LOG_DISPOSITIVI (IDDISPOSITIVO, DATA, IDMODULO, IDNODO, PORTA, INDIRIZZO_NR, DESCRI, STATO, MAILSEND, NR) \n\r ";
-                        sCommnadName += "        SELECT IDDISPOSITIVO, DATA, IDMODULO, IDNODO, PORTA, INDIRIZZO_NR, DESCRI, STATO, MAILSEND, NR FROM LOG_DISPOSITIVI WITH (HOLDLOCK TABLOCKX)') \n\r ";
-                        sCommnadName += "DROP TABLE LOG_DISPOSITIVI \n\r ";
-                        sCommnadName += "EXECUTE sp_rename N'Tmp_LOG_DISPOSITIVI', N'LOG_DISPOSITIVI', 'OBJECT'  \n\r ";
-                        sCommnadName += "COMMIT \n\r ";
+                        alterCommand = "BEGIN TRANSACTION \n\r ";
+                        alterCommand += "SET QUOTED_IDENTIFIER ON \n\r ";
+                        alterCommand += "SET ARITHABORT ON \n\r ";
+                        alterCommand += "SET NUMERIC_ROUNDABORT OFF \n\r ";
+                        alterCommand += "SET CONCAT_NULL_YIELDS_NULL ON \n\r ";
+                        alterCommand += "SET ANSI_NULLS ON \n\r ";
+                        alterCommand += "SET ANSI_PADDING ON \n\r ";
+                        alterCommand += "SET ANSI_WARNINGS ON \n\r ";
+                        alterCommand += "COMMIT \n\r ";
+                        alterCommand += "BEGIN TRANSACTION \n\r ";
+                        alterCommand += "ALTER TABLE LOG_DISPOSITIVI \n\r ";
+                        alterCommand += "   DROP CONSTRAINT DF_LOG_DISPOSITIVI_DATA \n\r ";
+                        alterCommand += "ALTER TABLE LOG_DISPOSITIVI \n\r ";
+                        alterCommand += "	DROP CONSTRAINT DF_LOG_DISPOSITIVI_NR \n\r ";
+                        alterCommand += "CREATE TABLE Tmp_LOG_DISPOSITIVI \n\r ";
+                        alterCommand += "    ( \n\r ";
+                        alterCommand += "    IDDISPOSITIVO uniqueidentifier NOT NULL, \n\r ";
+                        alterCommand += "    DATA datetime NOT NULL, \n\r ";
+                        alterCommand += "    IDMODULO uniqueidentifier NOT NULL, \n\r ";
+                        alterCommand += "    IDNODO uniqueidentifier NOT NULL, \n\r ";
+                        alterCommand += "    PORTA varchar(10) NOT NULL, \n\r ";
+                        alterCommand += "    INDIRIZZO_NR int NOT NULL, \n\r ";
+                        alterCommand += "    DESCRI varchar(500) NULL, \n\r ";
+                        alterCommand += "    STATO varchar(10) NULL, \n\r ";
+                        alterCommand += "    MAILSEND bit NULL, \n\r ";
+                        alterCommand += "    NR int NOT NULL \n\r ";
+                        alterCommand += "    )  ON [PRIMARY] \n\r ";
+                        alterCommand += "ALTER TABLE Tmp_LOG_DISPOSITIVI ADD CONSTRAINT \n\r ";
+                        alterCommand += "    DF_LOG_DISPOSITIVI_DATA DEFAULT (getdate()) FOR DATA \n\r ";
+                        alterCommand += "ALTER TABLE Tmp_LOG_DISPOSITIVI ADD CONSTRAINT \n\r ";
+                        alterCommand += "    DF_LOG_DISPOSITIVI_NR DEFAULT ((0)) FOR NR \n\r ";
+                        alterCommand += "IF EXISTS(SELECT * FROM LOG_DISPOSITIVI) \n\r ";
+                        alterCommand += "     EXEC('INSERT INTO Tmp_LOG_DISPOSITIVI (IDDISPOSITIVO, DATA, IDMODULO, IDNODO, PORTA, INDIRIZZO_NR, DESCRI, STATO, MAILSEND, NR) \n\r ";
+                        alterCommand += "        SELECT IDDISPOSITIVO, DATA, IDMODULO, IDNODO, PORTA, INDIRIZZO_NR, DESCRI, STATO, MAILSEND, NR FROM LOG_DISPOSITIVI WITH (HOLDLOCK TABLOCKX)') \n\r ";
+                        alterCommand += "DROP TABLE LOG_DISPOSITIVI \n\r ";
+                        alterCommand += "EXECUTE sp_rename N'Tmp_LOG_DISPOSITIVI', N'LOG_DISPOSITIVI', 'OBJECT'  \n\r ";
+                        alterCommand += "COMMIT \n\r ";
 
-                        WTCommand alterDT = new WTCommand(sCommnadName, odr);
+                        WTCommand alterDT = new WTCommand(alterCommand, oConn);
                         alterDT.sqlCommand.CommandTimeout = 0;
 
                         alterDT.ExecuteNonQuery();
@@ -1875,51 +1875,51 @@ namespace Updater.Dati
                         // NR.
                         if (iVersioneSQL > 8)
                         {
-                            sCommnadName = "BEGIN TRANSACTION \n\r ";
-                            sCommnadName += "SET QUOTED_IDENTIFIER ON \n\r ";
-                            sCommnadName += "SET ARITHABORT ON \n\r ";
-                            sCommnadName += "SET NUMERIC_ROUNDABORT OFF \n\r ";
-                            sCommnadName += "SET CONCAT_NULL_YIELDS_NULL ON \n\r ";
-                            sCommnadName += "SET ANSI_NULLS ON \n\r ";
-                            sCommnadName += "SET ANSI_PADDING ON \n\r ";
-                            sCommnadName += "SET ANSI_WARNINGS ON \n\r ";
-                            sCommnadName += "COMMIT \n\r ";
-                            sCommnadName += "BEGIN TRANSACTION \n\r ";
-                            sCommnadName += "ALTER TABLE LOG_DISPOSITIVI ADD CONSTRAINT \n\r ";
-                            sCommnadName += "    PK_LOG_DISPOSITIVI_1 PRIMARY KEY CLUSTERED  \n\r ";
-                            sCommnadName += "    ( \n\r ";
-                            sCommnadName += "    IDDISPOSITIVO, \n\r ";
-                            sCommnadName += "    DATA, \n\r ";
-                            sCommnadName += "    NR \n\r ";
-                            sCommnadName += "    ) WITH( STATISTICS_NORECOMPUTE = OFF, IGNORE_DUP_KEY = OFF, ALLOW_ROW_LOCKS = ON, ALLOW_PAGE_LOCKS = ON) ON [PRIMARY] \n\r ";
-                            sCommnadName += "COMMIT \n\r ";
+                            alterCommand = "BEGIN TRANSACTION \n\r ";
+                            alterCommand += "SET QUOTED_IDENTIFIER ON \n\r ";
+                            alterCommand += "SET ARITHABORT ON \n\r ";
+                            alterCommand += "SET NUMERIC_ROUNDABORT OFF \n\r ";
+                            alterCommand += "SET CONCAT_NULL_YIELDS_NULL ON \n\r ";
+                            alterCommand += "SET ANSI_NULLS ON \n\r ";
+                            alterCommand += "SET ANSI_PADDING ON \n\r ";
+                            alterCommand += "SET ANSI_WARNINGS ON \n\r ";
+                            alterCommand += "COMMIT \n\r ";
+                            alterCommand += "BEGIN TRANSACTION \n\r ";
+                            alterCommand += "ALTER TABLE LOG_DISPOSITIVI ADD CONSTRAINT \n\r ";
+                            alterCommand += "    PK_LOG_DISPOSITIVI_1 PRIMARY KEY CLUSTERED  \n\r ";
+                            alterCommand += "    ( \n\r ";
+                            alterCommand += "    IDDISPOSITIVO, \n\r ";
+                            alterCommand += "    DATA, \n\r ";
+                            alterCommand += "    NR \n\r ";
+                            alterCommand += "    ) WITH( STATISTICS_NORECOMPUTE = OFF, IGNORE_DUP_KEY = OFF, ALLOW_ROW_LOCKS = ON, ALLOW_PAGE_LOCKS = ON) ON [PRIMARY] \n\r ";
+                            alterCommand += "COMMIT \n\r ";
                         }
                         else
                         {
-                            sCommnadName = "BEGIN TRANSACTION  \n\r ";
-                            sCommnadName += "SET QUOTED_IDENTIFIER ON  \n\r ";
-                            sCommnadName += "SET TRANSACTION ISOLATION LEVEL SERIALIZABLE  \n\r ";
-                            sCommnadName += "SET ARITHABORT ON  \n\r ";
-                            sCommnadName += "SET NUMERIC_ROUNDABORT OFF  \n\r ";
-                            sCommnadName += "SET CONCAT_NULL_YIELDS_NULL ON  \n\r ";
-                            sCommnadName += "SET ANSI_NULLS ON  \n\r ";
-                            sCommnadName += "SET ANSI_PADDING ON  \n\r ";
-                            sCommnadName += "SET ANSI_WARNINGS ON  \n\r ";
-                            sCommnadName += "COMMIT  \n\r ";
-                            sCommnadName += "BEGIN TRANSACTION  \n\r ";
-                            sCommnadName += "ALTER TABLE dbo.LOG_DISPOSITIVI ADD CONSTRAINT  \n\r ";
-                            sCommnadName += "   PK_LOG_DISPOSITIVI_1 PRIMARY KEY CLUSTERED   \n\r ";
-                            sCommnadName += "	(  \n\r ";
-                            sCommnadName += "	IDDISPOSITIVO,  \n\r ";
-                            sCommnadName += "	DATA,  \n\r ";
-                            sCommnadName += "	NR  \n\r ";
-                            sCommnadName += "	) ON [PRIMARY]  \n\r ";
-                            sCommnadName += "COMMIT  \n\r ";
+                            alterCommand = "BEGIN TRANSACTION  \n\r ";
+                            alterCommand += "SET QUOTED_IDENTIFIER ON  \n\r ";
+                            alterCommand += "SET TRANSACTION ISOLATION LEVEL SERIALIZABLE  \n\r ";
+                            alterCommand += "SET ARITHABORT ON  \n\r ";
+                            alterCommand += "SET NUMERIC_ROUNDABORT OFF  \n\r ";
+                            alterCommand += "SET CONCAT_NULL_YIELDS_NULL ON  \n\r ";
+                            alterCommand += "SET ANSI_NULLS ON  \n\r ";
+                            alterCommand += "SET ANSI_PADDING ON  \n\r ";
+                            alterCommand += "SET ANSI_WARNINGS ON  \n\r ";
+                            alterCommand += "COMMIT  \n\r ";
+                            alterCommand += "BEGIN TRANSACTION  \n\r ";
+                            alterCommand += "ALTER TABLE dbo.LOG_DISPOSITIVI ADD CONSTRAINT  \n\r ";
+                            alterCommand += "   PK_LOG_DISPOSITIVI_1 PRIMARY KEY CLUSTERED   \n\r ";
+                            alterCommand += "	(  \n\r ";
+                            alterCommand += "	IDDISPOSITIVO,  \n\r ";
+                            alterCommand += "	DATA,  \n\r ";
+                            alterCommand += "	NR  \n\r ";
+                            alterCommand += "	) ON [PRIMARY]  \n\r ";
+                            alterCommand += "COMMIT  \n\r ";
                         }
-                        alterDT = new WTCommand(sCommnadName, odr);
+                        alterDT = new WTCommand(alterCommand, oConn);
                         alterDT.sqlCommand.CommandTimeout = 0;
                         alterDT.ExecuteNonQuery();
-                        odr.Close();
+                        oConn.Close();
                     }
                     catch (Exception exc)
                     {
@@ -2027,17 +2027,17 @@ namespace Updater.Dati
 
                     // The table name is bracket-quoted with ] doubled, so names with spaces or
                     // brackets still form valid queries.
-                    string cmdDATALOGMaster = @"SELECT * FROM [" + sTABLENAME.Replace("]", "]]") + "]";
-                    string cmdDATALOGSLave = @"SELECT * FROM [" + sTABLENAME.Replace("]", "]]") + "]";
+                    string cmdSelectMaster = @"SELECT * FROM [" + sTABLENAME.Replace("]", "]]") + "]";
+                    string cmdSelectSlave = @"SELECT * FROM [" + sTABLENAME.Replace("]", "]]") + "]";
 
-                    WTDataAdapter odaMaster = new WTDataAdapter(cmdDATALOGMaster, oConnMaster);
-                    WTDataAdapter odaSlave = new WTDataAdapter(cmdDATALOGSLave, oConnSlave);
+                    WTDataAdapter odaMaster = new WTDataAdapter(cmdSelectMaster, oConnMaster);
+                    WTDataAdapter odaSlave = new WTDataAdapter(cmdSelectSlave, oConnSlave);
 
                     odaMaster.Fill(MasterTable);
                     odaSlave.Fill(SlaveTable);
 
                     // Built over odaSlave before update runs and not referenced again.
-                    WTCommandBuilder cmdBuilderDATALOG_SLAVE = new WTCommandBuilder(odaSlave);
+                    WTCommandBuilder cmdBuilderSlave = new WTCommandBuilder(odaSlave);
 
                     #region ANALISI VECCHI RECORDS
                     bool bPK = false;
@@ -2141,16 +2141,16 @@ namespace Updater.Dati
                     WTConnection oConnMaster = new WTConnection(sConnMaster);
                     WTConnection oConnSlave = new WTConnection(sConnSlave);
 
-                    string cmdDATALOGMaster = @"SELECT * FROM [" + sTABLENAME.Replace("]", "]]") + "]";
-                    string cmdDATALOGSLave = @"SELECT * FROM [" + sTABLENAME.Replace("]", "]]") + "]";
+                    string cmdSelectMaster = @"SELECT * FROM [" + sTABLENAME.Replace("]", "]]") + "]";
+                    string cmdSelectSlave = @"SELECT * FROM [" + sTABLENAME.Replace("]", "]]") + "]";
 
-                    WTDataAdapter odaMaster = new WTDataAdapter(cmdDATALOGMaster, oConnMaster);
-                    WTDataAdapter odaSlave = new WTDataAdapter(cmdDATALOGSLave, oConnSlave);
+                    WTDataAdapter odaMaster = new WTDataAdapter(cmdSelectMaster, oConnMaster);
+                    WTDataAdapter odaSlave = new WTDataAdapter(cmdSelectSlave, oConnSlave);
 
                     odaMaster.Fill(MasterTable);
                     odaSlave.Fill(SlaveTable);
 
-                    WTCommandBuilder cmdBuilderDATALOG_SLAVE = new WTCommandBuilder(odaSlave);
+                    WTCommandBuilder cmdBuilderSlave = new WTCommandBuilder(odaSlave);
 
                     #region ANALISI VECCHI RECORDS
                     bool bPK = false;
