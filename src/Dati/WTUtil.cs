@@ -121,9 +121,8 @@ namespace Updater.Dati
                     sTrans = _sqlConn.BeginTransaction();
                     return new WTTransaction(sTrans);
                 }
-                catch (Exception e)
+                catch
                 {
-                    String s = e.Message;
                     throw;
                 }
             }
@@ -323,9 +322,8 @@ namespace Updater.Dati
 
                 }
             }
-            catch (Exception e)
+            catch
             {
-                string s = e.Message;
                 throw;
             }
         }
