@@ -355,9 +355,9 @@ namespace Updater.Utilities
         /// <summary>
         /// Recupera messaggio riferito alla chiave
         /// </summary>
-        /// <param name="sKye">chiave univoca</param>
+        /// <param name="sKey">chiave univoca</param>
         /// <returns>stringa</returns>
-        public string GetMessage(string sKye)
+        public string GetMessage(string sKey)
         {
             // Every branch below assigns sRet, so the method never returns null or this empty
             // string.
@@ -367,26 +367,26 @@ namespace Updater.Utilities
                 try
                 {
                     // ContainsKey guards the indexer, which would otherwise give null for an
-                    // absent key and make ToString throw. A null sKye makes ContainsKey throw
+                    // absent key and make ToString throw. A null sKey makes ContainsKey throw
                     // ArgumentNullException; the catch turns that into the error sentence with
                     // empty quotes, "Errore nella risoluzione della chiave ''!".
-                    if (htMessage_IT.ContainsKey(sKye))
+                    if (htMessage_IT.ContainsKey(sKey))
                     {
-                        sRet = htMessage_IT[sKye].ToString();
+                        sRet = htMessage_IT[sKey].ToString();
                     }
                     else
                     {
                         // Unknown key: a sentence naming the key is returned instead of an
                         // exception, e.g. "MSG_X" gives "Impossibile trovare la chiave 'MSG_X'!",
                         // so the interface still shows something readable.
-                        sRet = "Impossibile trovare la chiave '" + sKye + "'!";
+                        sRet = "Impossibile trovare la chiave '" + sKey + "'!";
                     }
                 }
                 catch (Exception)
                 {
                     // Any exception during the lookup is absorbed into this sentence, so callers
                     // never need a try block around GetMessage.
-                    sRet = "Errore nella risoluzione della chiave '" + sKye + "'!";
+                    sRet = "Errore nella risoluzione della chiave '" + sKey + "'!";
                 }
             }
             else
@@ -395,23 +395,23 @@ namespace Updater.Utilities
                 // "IT", so it also serves as the default.
                 try
                 {
-                    if (htMessage_EN.ContainsKey(sKye))
+                    if (htMessage_EN.ContainsKey(sKey))
                     {
-                        sRet = htMessage_EN[sKye].ToString();
+                        sRet = htMessage_EN[sKey].ToString();
                     }
                     else
                     {
                         // Unknown key in English, e.g. "MSG_X" gives "Not find translation of
                         // 'MSG_X'!"; the wording differs from the Italian sentence, but the
                         // behaviour is the same.
-                        sRet = "Not find translation of '" + sKye + "'!";
+                        sRet = "Not find translation of '" + sKey + "'!";
                     }
                 }
                 catch (Exception)
                 {
                     // A failed lookup, such as a null key, ends here and gives "Error in
                     // translation ''!".
-                    sRet = "Error in translation '" + sKye + "'!";
+                    sRet = "Error in translation '" + sKey + "'!";
                 }
             }
             // The result is the stored text or one of the four fallback sentences above.
