@@ -3,7 +3,7 @@
  * positions 0, 5 and 8, such as 2014.09.20. Update_20140920 reads the release itself through
  * clsCheckCorrectLimits.DaiRel and drops two command tables. Update_20230901 takes the previous
  * release from its caller and turns each mail recipient's single exclusion time range plus weekday
- * flags into one row per day in MAIL_DESTINATARI_FASCEORARIE_ESCLUSE, built by AddRecodFasce. Both
+ * flags into one row per day in MAIL_DESTINATARI_FASCEORARIE_ESCLUSE, built by AddRecordFasce. Both
  * open their own connection, report errors in a message box instead of throwing, and close the
  * connection at the end.
  */
@@ -105,7 +105,7 @@ namespace Updater.Utilities
                     daDest.SetUpdateCommand(cUpd);
                     daDest.Fill(dtDest);
 
-                    // Existing slot rows are loaded so the table has the columns AddRecodFasce
+                    // Existing slot rows are loaded so the table has the columns AddRecordFasce
                     // fills; the slot adapter is given only an insert command.
                     WTDataAdapter daFasce = new WTDataAdapter("SELECT * FROM MAIL_DESTINATARI_FASCEORARIE_ESCLUSE", conn);
                     DataTable dtFasce = new DataTable();
@@ -145,44 +145,44 @@ namespace Updater.Utilities
                                 {
                                     bFasce = true;
                                     drDest["Lunedì"] = false;
-                                    AddRecodFasce(dtFasce, "1", (Guid)drDest["IDDesti"], drDest["OraInizioEsclusione"].ToString(), drDest["OraFineEsclusione"].ToString());
+                                    AddRecordFasce(dtFasce, "1", (Guid)drDest["IDDesti"], drDest["OraInizioEsclusione"].ToString(), drDest["OraFineEsclusione"].ToString());
                                 }
                                 if ((bool)drDest["Martedì"])
                                 {
                                     bFasce = true;
                                     drDest["Martedì"] = false;
-                                    AddRecodFasce(dtFasce, "2", (Guid)drDest["IDDesti"], drDest["OraInizioEsclusione"].ToString(), drDest["OraFineEsclusione"].ToString());
+                                    AddRecordFasce(dtFasce, "2", (Guid)drDest["IDDesti"], drDest["OraInizioEsclusione"].ToString(), drDest["OraFineEsclusione"].ToString());
                                 }
                                 if ((bool)drDest["Mercoledì"])
                                 {
                                     bFasce = true;
                                     drDest["Mercoledì"] = false;
-                                    AddRecodFasce(dtFasce, "3", (Guid)drDest["IDDesti"], drDest["OraInizioEsclusione"].ToString(), drDest["OraFineEsclusione"].ToString());
+                                    AddRecordFasce(dtFasce, "3", (Guid)drDest["IDDesti"], drDest["OraInizioEsclusione"].ToString(), drDest["OraFineEsclusione"].ToString());
                                 }
                                 if ((bool)drDest["Giovedì"])
                                 {
                                     bFasce = true;
                                     drDest["Giovedì"] = false;
-                                    AddRecodFasce(dtFasce, "4", (Guid)drDest["IDDesti"], drDest["OraInizioEsclusione"].ToString(), drDest["OraFineEsclusione"].ToString());
+                                    AddRecordFasce(dtFasce, "4", (Guid)drDest["IDDesti"], drDest["OraInizioEsclusione"].ToString(), drDest["OraFineEsclusione"].ToString());
                                 }
                                 if ((bool)drDest["Venerdì"])
                                 {
                                     bFasce = true;
                                     drDest["Venerdì"] = false;
-                                    AddRecodFasce(dtFasce, "5", (Guid)drDest["IDDesti"], drDest["OraInizioEsclusione"].ToString(), drDest["OraFineEsclusione"].ToString());
+                                    AddRecordFasce(dtFasce, "5", (Guid)drDest["IDDesti"], drDest["OraInizioEsclusione"].ToString(), drDest["OraFineEsclusione"].ToString());
                                 }
                                 if ((bool)drDest["Sabato"])
                                 {
                                     bFasce = true;
                                     drDest["Sabato"] = false;
-                                    AddRecodFasce(dtFasce, "6", (Guid)drDest["IDDesti"], drDest["OraInizioEsclusione"].ToString(), drDest["OraFineEsclusione"].ToString());
+                                    AddRecordFasce(dtFasce, "6", (Guid)drDest["IDDesti"], drDest["OraInizioEsclusione"].ToString(), drDest["OraFineEsclusione"].ToString());
                                 }
                                 if ((bool)drDest["Domenica"])
                                 {
                                     bFasce = true;
                                     drDest["Domenica"] = false;
                                     // Sunday is coded 0, not 7.
-                                    AddRecodFasce(dtFasce, "0", (Guid)drDest["IDDesti"], drDest["OraInizioEsclusione"].ToString(), drDest["OraFineEsclusione"].ToString());
+                                    AddRecordFasce(dtFasce, "0", (Guid)drDest["IDDesti"], drDest["OraInizioEsclusione"].ToString(), drDest["OraFineEsclusione"].ToString());
                                 }
                             }
                             // This runs for every recipient, so the times are cleared even when no
@@ -214,7 +214,7 @@ namespace Updater.Utilities
         /// Builds one slot row with a fresh GUID key. An empty start becomes 00:00 and an empty end
         /// 23:59, so a recipient with only an end time of 07:00 gets a slot from 00:00 to 07:00.
         /// </summary>
-        private void AddRecodFasce(DataTable dtFasce, string sDay, Guid iddesti, string sINI, string sEND)
+        private void AddRecordFasce(DataTable dtFasce, string sDay, Guid iddesti, string sINI, string sEND)
         {
             DataRow drNew = dtFasce.NewRow();
             drNew["IDDestiDisable"] = Guid.NewGuid();
