@@ -54,7 +54,6 @@ namespace Updater
         public Main_Updater()
         {
             this.InitializeComponent();
-            string sVer = Application.ProductVersion.Substring(0, 10);
             Text = wt_lblMainPath.Text = _cls.GetMessage("Titolo");
 
             wt_toolTip.SetToolTip(btnClose, _cls.GetMessage("CLOSE"));
@@ -383,15 +382,15 @@ namespace Updater
         /// <returns>   ritorna valore. </returns>
         private string GetKeyConfig(string sPath, string sFileConfig, string sTable, string sKey)
         {
-            string strSqlconnWithPWD = string.Empty;
+            string sValue = string.Empty;
             try 
             {
                 if (_cfg.ConfigPath != sPath + sFileConfig)
                     _cfg.Open(sPath + sFileConfig);
-                strSqlconnWithPWD = _cfg.GetKey(sKey, sTable);
+                sValue = _cfg.GetKey(sKey, sTable);
             }
-            catch { strSqlconnWithPWD = string.Empty; }
-            return strSqlconnWithPWD;
+            catch { sValue = string.Empty; }
+            return sValue;
         }
 
         /// <summary>   attach o detach di un DB.  </summary>
