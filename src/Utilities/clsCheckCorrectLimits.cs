@@ -34,14 +34,14 @@ namespace Updater.Utilities
                 WTConnection conn = new WTConnection(sConn);
                 DaiDettagliCompleti(conn);
                 DataTable dtModuli = DaiElencoStrumenti(conn);
-                DataTable dtRell = DaiModelloDettaglioCompleti(conn);
+                DataTable dtRel = DaiModelloDettaglioCompleti(conn);
 
                 foreach (DataRow dr in dtModuli.Rows)
                 {
                     // Both views are narrowed to the current device, so the IDs in a formula are
                     // looked up only among that device's own mappings.
                     DataView view = new DataView(_dtDetails, "IDDISPOSITIVO='" + dr["IDDISPOSITIVO"].ToString() + "'", "", DataViewRowState.CurrentRows);
-                    DataView viewRel = new DataView(dtRell, "IDDISPOSITIVO='" + dr["IDDISPOSITIVO"].ToString() + "'", "", DataViewRowState.CurrentRows);
+                    DataView viewRel = new DataView(dtRel, "IDDISPOSITIVO='" + dr["IDDISPOSITIVO"].ToString() + "'", "", DataViewRowState.CurrentRows);
                     foreach (DataRowView drv in view)
                     {
                         if (drv["FORM_MIN"] != DBNull.Value)
